@@ -1,0 +1,130 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Ticks its processes in insertion order, disposing and dropping each one once it reports
+/// finished.
+/// </summary>
+public class Executer : IDisposable, IProcessExecuter
+{
+    private System.Action disposeAction;
+    private LinkedList<IProcess> bearutines = new LinkedList<IProcess>();
+
+    private class Execution : IProcessExecution
+    {
+        public IProcess coro;
+        public Executer parent;
+
+        public void Stop()
+        {
+            parent.Terminate(coro);
+            coro = null;
+        }
+
+        public bool finished
+        {
+            get
+            {
+                return coro.finished;
+            }
+        }
+    }
+
+    public IProcessExecution Execute(IEnumerator bearutine, ILivingState owner, Action dispose = null)
+    {
+        CoroProcess proc = new CoroProcess(bearutine, owner);
+        bearutines.AddLast(proc);
+        // Each call replaces the stored dispose action, null included, so only the last one runs
+        // on Dispose.
+        disposeAction = dispose;
+        return new Execution(){ coro = proc, parent = this };
+    }
+
+    public IProcessExecution Execute(IProcess bearutine)
+    {
+        bearutines.AddLast(bearutine);
+        return new Execution(){ coro = bearutine, parent = this };
+    }
+
+    public IProcessExecution Delay(Action act, float time, ILivingState owner = default(ILivingState))
+    {
+        return Execute(DelayCoro(act, time), owner);
+    }
+
+    private IEnumerator DelayCoro(Action act, float time)
+    {
+        yield return new BattleWait(time);
+        act();
+    }
+
+    public void Terminate(IProcess coro)
+    {
+        if(coro == null)
+            return;
+        
+        coro.Dispose();
+        bearutines.Remove(coro);      
+    }
+
+    public void Tick(float dt)
+    {
+        // An empty list has no First node for the loop below to start from.
+        if(bearutines.Count == 0)
+            return;
+
+        LinkedListNode<IProcess> node = bearutines.First;
+
+        while (true)
+        {  
+            IProcess current = node.Value;
+            current.Tick(dt);
+
+            // Next is read before the current node may be removed, so the walk can continue.
+            LinkedListNode<IProcess> next = node.Next;
+
+            if (current.finished)
+            {
+                current.Dispose();
+                // Terminate may already have removed this node during the Tick above, so remove it
+                // only if it is still listed.
+                if (node.List == bearutines)
+                    bearutines.Remove(node);
+            }
+
+            if (next == null)
+            {
+                break;
+            }
+
+            node = next;
+        }
+    }
+
+    public bool empty
+    {
+        get
+        {
+            return bearutines.Count == 0;
+        }
+    }
+
+    /// <summary>
+    /// Disposes the remaining processes front to back, then runs the stored dispose action once and
+    /// clears it.
+    /// </summary>
+    public void Dispose()
+    {
+        while(bearutines.Count > 0)
+        {  
+            IProcess current = bearutines.First.Value;
+            current.Dispose();
+            bearutines.Remove(current);
+        }
+        if(disposeAction != null)
+        {
+            disposeAction();
+        }
+        disposeAction = default(Action);
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// This class has no members and adds no behaviour of its own.
+/// </summary>
+public class GoMark : MonoBehaviour {
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty base type; it adds no members of its own.
+/// </summary>
+public abstract class SceneController : MonoBehaviour
+{
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using P31.SimpleJSON;
+
+/// <summary>
+/// Holds a single serialized link string and has no behaviour.
+/// </summary>
+public class SuspiciousVKWrapper: MonoBehaviour
+{
+    public string link = "http://onelink.to/oligarch";
+}
