@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class Callbacks : MonoBehaviour
 {
-	public Subject<Tuple<string, string>> VkEvents = new Subject<Tuple<string, string>>();
+	public Subject<UniRx.Tuple<string, string>> VkEvents = new Subject<UniRx.Tuple<string, string>>();
 
 	public void Event(string text)
 	{
@@ -20,6 +20,6 @@ public class Callbacks : MonoBehaviour
 		Debug.Log("callback event: " + text);
 
 		// Splits at the first '~', so the payload itself may contain further '~' characters.
-		VkEvents.OnNext(Tuple.Create(text.Substring(0, idx), text.Substring(idx + 1)));
+		VkEvents.OnNext(UniRx.Tuple.Create(text.Substring(0, idx), text.Substring(idx + 1)));
 	}
 }

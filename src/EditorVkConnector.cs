@@ -55,7 +55,7 @@ public class EditorVkConnector : IVkConnector
 
     public void PostAchievement(AchievementDescription achievementDescription)
     {
-        Debug.Log("Achievement posted: " + string.Format(LocalizationManager.GetString("achievement_fb_share_template"), LocalizationManager.GetString(achievementDescription.nameStringId)) 
+        Debug.Log("Achievement posted: " + string.Format(LocalizationManager.GetString("achievement_fb_share_template"), " ", LocalizationManager.GetString(achievementDescription.nameStringId), " ", LocalizationManager.GetString(achievementDescription.descriptionStringId)) 
             + LocalizationManager.GetString(achievementDescription.urlVkImage) + ","
             + Params.Resolve("link_to_vk"));
     }

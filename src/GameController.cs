@@ -1,8 +1,3 @@
-using AdColony;
-using I2.Loc;
-using InApps;
-using SA.iOS.Foundation;
-using SA.iOS.StoreKit;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,7 +7,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngine.iOS;
 using Zenject;
 using UniRx;
 

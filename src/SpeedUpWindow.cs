@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using DG.Tweening;
 using UniRx;
-using UniRx.Triggers;
 using UnityEngine.UI;
 using Zenject;
 
@@ -54,7 +53,7 @@ public class SpeedUpWindow : WindowBase
 	{
 		this.ConnectionCollector.add = deliveryTime.Merge(
 			GameController.secondTaktGenerator, 
-			(time, b) => new Tuple<DateTime, Int64>(time, b)).Bind(t =>
+			(time, b) => new UniRx.Tuple<DateTime, Int64>(time, b)).Bind(t =>
 		{
 			DateTime timeValue = deliveryTime.value;
 			// Zero ticks means no delivery time is set. Either case closes the window instead of
@@ -92,7 +91,7 @@ public class SpeedUpWindow : WindowBase
                 {
                     if (Cost.value < GlobalStat.hardPacks[i])
                     {
-                        mmw.Init(i + 2);
+                        mmw.Init(i);
                         break;
                     }
                 }

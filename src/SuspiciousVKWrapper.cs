@@ -1,5 +1,4 @@
 using UnityEngine;
-using P31.SimpleJSON;
 
 /// <summary>
 /// Holds a single serialized link string and has no behaviour.

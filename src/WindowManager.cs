@@ -68,7 +68,7 @@ public class WindowManager : MonoBehaviour
 		ShowWindow(window, onClose);
 	}
 
-	public void ShowWindow<T>(T window, Action onClose) where T : WindowBase
+	public void ShowWindow<T>(T window, Action onClose = null) where T : WindowBase
 	{
 		_darkImg.CrossFadeAlpha(0.5f, 0.5f, false);
 

@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<(Object target, float time)> pendingDestroys = new List<(Object, float)>();
+        internal static readonly List<(Object target, double time)> pendingDestroys = new List<(Object, double)>();
         internal static readonly List<Behaviour> toStart = new List<Behaviour>();
 
         /// <summary>Per-frame hooks of the other stand-ins (UniRx's frame clock, DOTween's tweens).</summary>
@@ -58,22 +58,25 @@ namespace UnityEngine
         }
 
         /// <summary>A prefab-like object: no life cycle, not found by FindObjectOfType; Instantiate clones it into the scene.</summary>
-        public static GameObject Prefab(string name)
+        public static GameObject Prefab(string name, params Type[] components)
         {
-            var go = new GameObject(name, true);
+            var go = new GameObject(name, true, components.Contains(typeof(RectTransform)));
+            foreach (var type in components)
+                if (!typeof(Transform).IsAssignableFrom(type))
+                    go.AddComponent(type);
             return go;
         }
 
         /// <summary>Runs frames of <paramref name="dt"/> seconds until <paramref name="seconds"/> of game time have passed.</summary>
-        public static void Run(float seconds, float dt = 1f / 60f)
+        public static void Run(double seconds, double dt = 1.0 / 60)
         {
-            var end = Time.time + seconds - dt / 2;
-            while (Time.time < end)
+            var end = Time.exactTime + seconds - dt / 2;
+            while (Time.exactTime < end)
                 Step(dt);
         }
 
         /// <summary>One frame.</summary>
-        public static void Step(float dt = 1f / 60f)
+        public static void Step(double dt = 1.0 / 60)
         {
             frameCount++;
             Time.Advance(dt);
@@ -102,7 +105,7 @@ namespace UnityEngine
 
             foreach (var p in pendingDestroys.ToList())
             {
-                if (p.time > Time.time) continue;
+                if (p.time > Time.exactTime + 1e-6) continue;
                 pendingDestroys.Remove(p);
                 p.target.DestroyNow();
             }

@@ -21,6 +21,13 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, false) { }
 
+        public GameObject(string name, params Type[] components) : this(name, false, components.Contains(typeof(RectTransform)))
+        {
+            foreach (var type in components)
+                if (!typeof(Transform).IsAssignableFrom(type))
+                    AddComponent(type);
+        }
+
         internal GameObject(string name, bool prefab, bool rect = false)
         {
             this.name = name;

@@ -54,7 +54,7 @@ namespace UnityEngine
         readonly IEnumerator routine;
         internal bool done;
         object waitingFor;
-        float resumeAt;
+        double resumeAt;
         internal int resumedFrame = -1;
         readonly List<Coroutine> waiters = new List<Coroutine>();
 
@@ -75,7 +75,7 @@ namespace UnityEngine
             switch (waitingFor)
             {
                 case Coroutine c: return c.done;
-                case WaitForSeconds _: return Time.time >= resumeAt;
+                case WaitForSeconds _: return Time.exactTime >= resumeAt - 1e-6;
                 case WWW w: return w.isDone;
                 default: return true;
             }
@@ -104,7 +104,7 @@ namespace UnityEngine
             switch (waitingFor)
             {
                 case WaitForSeconds w:
-                    resumeAt = Time.time + w.seconds;
+                    resumeAt = Time.exactTime + w.seconds;
                     break;
                 case IEnumerator nested:
                     waitingFor = owner.StartCoroutine(nested);

@@ -44,7 +44,7 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             if (IsNull(obj)) return;
-            Engine.pendingDestroys.Add((obj, Time.time + t));
+            Engine.pendingDestroys.Add((obj, Time.exactTime + t));
         }
 
         public static void DontDestroyOnLoad(Object target)

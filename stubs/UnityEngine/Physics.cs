@@ -20,8 +20,9 @@ namespace UnityEngine
 
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        internal static void Simulate(float dt)
+        internal static void Simulate(double step)
         {
+            var dt = (float)step;
             var bodies = Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Rigidbody>()).ToList();
             foreach (var body in bodies)
                 body.Step(dt);

@@ -10,24 +10,27 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float time { get; private set; }
+        // Kept in doubles so that 60 frames of 1/60 s make exactly one second.
+        internal static double exactTime, exactRealtime;
+
+        public static float time => (float)exactTime;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime => deltaTime;
-        public static float realtimeSinceStartup { get; private set; }
+        public static float realtimeSinceStartup => (float)exactRealtime;
         public static float timeScale = 1;
 
-        internal static void Advance(float dt)
+        internal static void Advance(double dt)
         {
-            deltaTime = dt * timeScale;
-            time += deltaTime;
-            realtimeSinceStartup += dt;
+            deltaTime = (float)(dt * timeScale);
+            exactTime += dt * timeScale;
+            exactRealtime += dt;
         }
 
         internal static void Reset()
         {
-            time = 0;
+            exactTime = 0;
+            exactRealtime = 0;
             deltaTime = 0;
-            realtimeSinceStartup = 0;
             timeScale = 1;
         }
     }

@@ -1,0 +1,173 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// Plays the player's and the device's part: runs the engine's frames at 60 a second and turns commands into
+    /// input (swipes, taps, button clicks), native answers, pause and quit.
+    /// </summary>
+    public class Player
+    {
+        public const float FrameTime = 1f / 60f;
+
+        /// <summary>When set, frames are paced to the wall clock, as on a device; otherwise they run at once.</summary>
+        public bool Realtime;
+
+        readonly Stopwatch clock = Stopwatch.StartNew();
+        double nextFrame;
+
+        public Action<string> Output = Console.WriteLine;
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                if (Realtime)
+                {
+                    nextFrame = Math.Max(nextFrame + FrameTime, clock.Elapsed.TotalSeconds - FrameTime);
+                    var ahead = nextFrame - clock.Elapsed.TotalSeconds;
+                    if (ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
+                }
+                Engine.Step(FrameTime);
+            }
+        }
+
+        public void Wait(float seconds) => Frames((int)Math.Round(seconds / FrameTime));
+
+        /// <summary>A touch in the middle of the screen that drags up (and to a side) and lets go.</summary>
+        public void Swipe(float sideways = 0)
+        {
+            var start = new Vector2(Scene.Width / 2f, Scene.Height * 0.4f);
+            Input.Press(start);
+            Frames(1);
+            for (int i = 1; i <= 5; i++)
+            {
+                Input.Move(start + new Vector2(sideways * i / 5, 40 * i));
+                Frames(1);
+            }
+            Input.Release();
+            Frames(1);
+        }
+
+        /// <summary>A touch that moves up too little to send the bill.</summary>
+        public void ShortSwipe()
+        {
+            var start = new Vector2(Scene.Width / 2f, Scene.Height * 0.4f);
+            Input.Press(start);
+            Frames(1);
+            Input.Move(start + new Vector2(0, 20));
+            Frames(1);
+            Input.Release();
+            Frames(1);
+        }
+
+        public void Tap()
+        {
+            Input.Press(new Vector2(Scene.Width / 2f, Scene.Height * 0.4f));
+            Input.Release();
+            Frames(2);
+        }
+
+        /// <summary>Clicks the active button with this object name (or ending in this path); false when there is none.</summary>
+        public bool Click(string name)
+        {
+            var button = UnityEngine.Object.FindObjectsOfType<Button>()
+                .FirstOrDefault(b => b.name == name || b.transform.path.EndsWith("/" + name));
+            if (button == null)
+            {
+                Output("no active button named " + name);
+                return false;
+            }
+            button.Click();
+            Frames(2);
+            return true;
+        }
+
+        /// <summary>UnitySendMessage: a native plugin's answer to a method of the named object.</summary>
+        public void Send(string objectName, string method, string text)
+        {
+            var go = GameObject.Find(objectName);
+            if (go == null)
+            {
+                Output("no object named " + objectName);
+                return;
+            }
+            foreach (var c in go.GetComponents<MonoBehaviour>())
+            {
+                var m = c.GetType().GetMethod(method, new[] { typeof(string) });
+                m?.Invoke(c, new object[] { text });
+            }
+            Frames(1);
+        }
+
+        public void Pause()
+        {
+            Engine.Pause(true);
+            Frames(1);
+        }
+
+        public void Resume()
+        {
+            Engine.Pause(false);
+            Frames(1);
+        }
+
+        /// <summary>Every active Text and TextMesh with its path.</summary>
+        public string Screen()
+        {
+            var texts = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.transform.path + ": " + t.text)
+                .Concat(UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.transform.path + ": " + t.text));
+            return string.Join("\n", texts);
+        }
+
+        /// <summary>Runs one command line; false when the command quits the game.</summary>
+        public bool Run(string line)
+        {
+            var parts = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
+            switch (parts[0])
+            {
+                case "wait":
+                    Wait(parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 1);
+                    break;
+                case "swipe":
+                    Swipe(parts.Length > 1 ? (parts[1] == "left" ? -120 : parts[1] == "right" ? 120 : 0) : 0);
+                    break;
+                case "short-swipe":
+                    ShortSwipe();
+                    break;
+                case "tap":
+                    Tap();
+                    break;
+                case "click":
+                    if (parts.Length > 1) Click(string.Join(" ", parts.Skip(1)));
+                    break;
+                case "send":
+                    if (parts.Length > 3) Send(parts[1], parts[2], parts[3]);
+                    break;
+                case "pause":
+                    Pause();
+                    break;
+                case "resume":
+                    Resume();
+                    break;
+                case "screen":
+                    Output("--- screen ---\n" + Screen() + "\n--------------");
+                    break;
+                case "quit":
+                    Engine.Quit();
+                    return false;
+                default:
+                    Output("unknown command: " + line);
+                    break;
+            }
+            return true;
+        }
+    }
+}

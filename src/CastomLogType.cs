@@ -1,0 +1,6 @@
+public enum CastomLogType
+{
+	Normal,
+	Warning,
+	Error
+}

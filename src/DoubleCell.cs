@@ -1,0 +1,6 @@
+public class DoubleCell : Cell<double>
+{
+    public DoubleCell(double val) : base(val)
+    {
+    }
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// Hands each notification call to the running platform's manager: iOS on the iPhone player, the
+/// editor one (which only warns) elsewhere.
+/// </summary>
+public static class LocalNotificationManager
+{
+	private static INotificationManager iosManager;
+	private static INotificationManager editorManager;
+
+	private static INotificationManager Manager
+	{
+		get
+		{
+			if (Application.platform == RuntimePlatform.IPhonePlayer)
+				return iosManager ?? (iosManager = new IOSNotificationManager());
+			return editorManager ?? (editorManager = new EditorNotificationManager());
+		}
+	}
+
+	public static void SetNotification(string body, int delay, string title, int groupId)
+	{
+		Manager.SetNotification(body, delay, title, groupId);
+	}
+
+	public static void CancelAllNotification()
+	{
+		Manager.CancelAllNotification();
+	}
+}
