@@ -1092,6 +1092,7 @@ public class GameController : SceneController
 
 	private void Update()
 	{
+		moneyCounter.UpdateCounter();
 		// This is a once-per-second window. The income and swipe count gathered since the last
 		// window become per-second rates. With the 1 s interval, the division leaves the values
 		// unchanged.

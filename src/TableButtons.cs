@@ -153,7 +153,8 @@ public class TableButtons : MonoBehaviour, ITableViewDataSource
 				}, () =>
 				{
 					VkLogin();
-					WindowManager.ShowWindow<JoinGroupWindows>(() => { });
+					// These two windows open and close by activation (their Closes switches them off).
+					WindowManager.GetWindow<JoinGroupWindows>().gameObject.SetActive(true);
 				}));
 			list.Add(SettingsRow("settings_vk_post", cell =>
 				{
@@ -161,7 +162,7 @@ public class TableButtons : MonoBehaviour, ITableViewDataSource
 				}, () =>
 				{
 					VkLogin();
-					WindowManager.ShowWindow<WallPostWindow>(() => { });
+					WindowManager.GetWindow<WallPostWindow>().gameObject.SetActive(true);
 				}));
 			list.Add(SettingsRow("settings_vk_invite", cell =>
 				{

@@ -37,9 +37,26 @@ namespace Host
             Screen.width = Width;
             Screen.height = Height;
             Engine.BeginLoad();
+            FillStore();
             var installer = Build(type, tutorial);
             var container = SceneContext.Run(installer);
             return new Game { Container = container, Installer = installer };
+        }
+
+        /// <summary>The device's store catalogue: what each product costs there.</summary>
+        static void FillStore()
+        {
+            var prices = new Dictionary<string, decimal>
+            {
+                ["DOUBLE_MONEY"] = 2.99m, ["DOUBLE_REVENUE"] = 1.99m, ["LOTS_OF_MONEY"] = 4.99m, ["MMM"] = 0.99m,
+                ["CUT_A_MELON"] = 1.99m, ["LOTTERY"] = 0.99m, ["MALL"] = 9.99m, ["CELL"] = 9.99m, ["PRESS"] = 9.99m,
+                ["HARD_PACK1"] = 0.99m, ["HARD_PACK2"] = 2.99m, ["HARD_PACK3"] = 4.99m, ["HARD_PACK4"] = 9.99m,
+                ["HARD_PACK5"] = 2.99m, ["HILLARY"] = 29.99m, ["BLESSING"] = 7.99m
+            };
+            foreach (var sale in new[] { "CUT_A_MELON", "LOTTERY", "LOTS_OF_MONEY", "HILLARY", "BLESSING" })
+                prices[sale + "_SELL"] = Math.Round(prices[sale] * 0.3m, 2);
+            foreach (var p in prices)
+                UnityEngine.Purchasing.UnityPurchasing.SetPrice(p.Key, p.Value, "USD");
         }
 
         static GameObject Go(string name, Transform parent, params Type[] components)
@@ -238,6 +255,9 @@ namespace Host
             rot.hand = hand.gameObject;
             rot.back = tutor.TextBack.gameObject;
             rot.text = tutor.Text.gameObject;
+            tutor.Fon.gameObject.SetActive(false);
+            tutor.Character.gameObject.SetActive(false);
+            tutor.TextBack.gameObject.SetActive(false);
             var arrow = Ui("TutorialArrow", canvas, 10000, 0, 60, 60, typeof(Image), typeof(TutorialArrow));
             arrow.GetComponent<Image>().raycastTarget = false;
 
