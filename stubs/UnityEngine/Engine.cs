@@ -120,7 +120,7 @@ namespace UnityEngine
         static void Broadcast(string method, params object[] args)
         {
             foreach (var b in objects.ToList().SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList())
-                if (b)
+                if (b && b.isActiveAndEnabled)
                     Message.Send(b, method, args);
         }
 

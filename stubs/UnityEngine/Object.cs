@@ -47,6 +47,7 @@ namespace UnityEngine
             Engine.pendingDestroys.Add((obj, Time.exactTime + t));
         }
 
+        /// <summary>This engine runs one scene and never unloads it, so every object already outlives the load.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
         }
