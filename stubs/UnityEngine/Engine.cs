@@ -112,7 +112,7 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        /// <summary>Sends OnApplicationPause(bool) to every component that declares it.</summary>
+        /// <summary>Sends OnApplicationPause(bool) to every active component that declares it.</summary>
         public static void Pause(bool paused) => Broadcast("OnApplicationPause", paused);
 
         public static void Quit() => Broadcast("OnApplicationQuit");
