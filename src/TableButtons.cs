@@ -302,8 +302,17 @@ public class TableButtons : MonoBehaviour, ITableViewDataSource
 		}
 	}
 
+	/// <summary>
+	/// Asking again for the page that is open closes the table, as a second press of its tab does
+	/// (the tutorial's Button steps close the table this way).
+	/// </summary>
 	private void Show(StatkaPoTableViev status, List<Row> newRows)
 	{
+		if (GuiController.ShowTable.Value && StatusTableButtons.Value == status)
+		{
+			GuiController.ShowTable.Value = false;
+			return;
+		}
 		StatusTableButtons.Value = status;
 		rows.Clear();
 		rows.AddRange(newRows);
