@@ -157,6 +157,10 @@ namespace Host
                 case "resume":
                     Resume();
                     break;
+                case "network":
+                    Application.internetReachability = parts.Length > 1 && parts[1] == "off"
+                        ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                    break;
                 case "screen":
                     Output("--- screen ---\n" + Screen() + "\n--------------");
                     break;

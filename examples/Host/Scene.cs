@@ -320,6 +320,7 @@ namespace Host
             var more = Window<MoreMoneyWindow>("MoreMoneyWindow", windows);
             more.packText = Label("packText", more.transform, 0, 0);
             more.buyButton = Button<Button>("buy_pack", more.transform, 0, -250);
+            Button<Button>("close_more", more.transform, 240, 300, 60, 60).onClick.AddListener(manager.CloseTopmost);
 
             var speedUp = Window<SpeedUpWindow>("SpeedUpWindow", windows);
             Named("speed_up_close", speedUp.transform, 240, 300, 60, 60);
