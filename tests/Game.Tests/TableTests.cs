@@ -45,6 +45,7 @@ namespace Game.Tests
             Assert.True(t.Logged("ShowAchievementsUI"));
 
             // A Russian device also offers the VK entries.
+            t.Player.Click("closeMenu");
             var lang = Environment.GetEnvironmentVariable("LANG");
             Environment.SetEnvironmentVariable("LANG", "ru_RU.UTF-8");
             try { t.Game.TableButtons.SetSettingsButtons(); }
