@@ -27,7 +27,7 @@ namespace UnityEngine
 
         public static int frameCount { get; private set; }
 
-        /// <summary>Starts a new, empty scene: destroys what is there and resets clock, input and hooks.</summary>
+        /// <summary>Starts a new, empty scene: destroys what is there and resets clock, input, the social sign-in and hooks.</summary>
         public static void Reset()
         {
             foreach (var go in objects.ToList())
@@ -42,6 +42,7 @@ namespace UnityEngine
             exceptions.Clear();
             Time.Reset();
             Input.Reset();
+            Social.Reset();
             frameCount = 0;
             loading = false;
         }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): a sign-in service that
-// always lets the player in. Authenticate succeeds; ReportProgress and ReportScore succeed and are recorded
-// and logged; the Show*UI screens are logged. Answers come back at once (synchronously).
+// lets the player in unless a test's own switch has the player cancel it. Authenticate answers so;
+// ReportProgress and ReportScore succeed and are recorded and logged; the Show*UI screens are logged. Answers
+// come back at once (synchronously). Each run of the engine (Engine.Reset) starts signed out.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -34,19 +35,28 @@ namespace UnityEngine
             callback?.Invoke(true);
         }
 
+        /// <summary>Test API: false while the player cancels the sign-in dialog.</summary>
+        public static bool signInAccepted = true;
+
+        internal static void Reset()
+        {
+            ((LocalUser)localUser).authenticated = false;
+            platform = "Local";
+        }
+
         public static void ShowAchievementsUI() => Debug.Log("Social(" + platform + "): ShowAchievementsUI");
 
         public static void ShowLeaderboardUI() => Debug.Log("Social(" + platform + "): ShowLeaderboardUI");
 
         class LocalUser : ILocalUser
         {
-            public bool authenticated { get; private set; }
+            public bool authenticated { get; set; }
 
             public void Authenticate(Action<bool> callback)
             {
-                authenticated = true;
-                Debug.Log("Social(" + platform + "): signed in");
-                callback?.Invoke(true);
+                authenticated = signInAccepted;
+                Debug.Log("Social(" + platform + "): " + (authenticated ? "signed in" : "sign-in cancelled"));
+                callback?.Invoke(authenticated);
             }
         }
     }
