@@ -10,7 +10,7 @@ namespace Host
 {
     /// <summary>
     /// Plays the player's and the device's part: runs the engine's frames at 60 a second and turns commands into
-    /// input (swipes, taps, button clicks), native answers, pause and quit.
+    /// input (swipes, taps, button clicks), native answers (and what the Java side answers to a query), pause and quit.
     /// </summary>
     public class Player
     {
@@ -150,6 +150,10 @@ namespace Host
                     break;
                 case "send":
                     if (parts.Length > 3) Send(parts[1], parts[2], parts[3]);
+                    break;
+                case "java":
+                    if (parts.Length > 2 && bool.TryParse(parts[2], out var answer)) AndroidJavaClass.SetAnswer(parts[1], answer);
+                    else Output("usage: java METHOD true|false");
                     break;
                 case "pause":
                     Pause();
