@@ -30,6 +30,7 @@ public class AchievementController : MonoBehaviour
     private bool loggedIn = false;
     private bool tried = false;
     private bool reporting = false;
+    private bool reportLoopRunning = false;
 
     [NonSerialized] private int tryCount = 0;
 
@@ -222,6 +223,10 @@ public class AchievementController : MonoBehaviour
     
     private IEnumerator ReportCoroutine()
     {
+        // Start, TryLoginOnce and ShowAchievements/ShowLiderboards each start this loop; only the
+        // first runs, so no id is reported twice and no window is shown over another.
+        if (reportLoopRunning) yield break;
+        reportLoopRunning = true;
         var interval = 0.2f;
         for (;;)
         {
