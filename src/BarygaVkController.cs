@@ -137,7 +137,7 @@ public class BarygaVkController : MonoBehaviour
 							windowManager.ShowWindow(window);
 						}
 					}
-					, GlobalStat.invitedVkIDs
+					, GlobalStat.InvVkListOfId ?? new List<string>()
 				);
 			});
 	}
