@@ -587,20 +587,6 @@ public class GameController : SceneController
 		
 		CancelNotification();
 
-		GlobalStat.showRateApp = true;
-
-		// This is always true because it was just assigned above. From the sixth launch on,
-		// outside the tutorial, every launch tries the rate screen.
-		if (GlobalStat.showRateApp)
-		{
-			if (++GlobalStat.launches >= 6 && !TutorialPlayer.Playing.Value)
-			{
-				Debug.LogError("Ya pitalsa otkrit RateUp");
-				OpenRateScreen();
-			}
-		}
-
-
 		GlobalStat.CheatsStatus = CheckJailBroken();
 		StartCoroutine(GlobalStat.DoubleRevenueListCheck());
 		StartCoroutine(GlobalStat.TwentyRevenueListCheck());
@@ -619,6 +605,20 @@ public class GameController : SceneController
 		{
 			TutorchikPanel.Hand.gameObject.SetActive(false);
 		}
+
+		GlobalStat.showRateApp = true;
+
+		// This is always true because it was just assigned above. From the sixth launch on,
+		// outside the tutorial (started just above), every launch tries the rate screen.
+		if (GlobalStat.showRateApp)
+		{
+			if (++GlobalStat.launches >= 6 && !TutorialPlayer.Playing.Value)
+			{
+				Debug.LogError("Ya pitalsa otkrit RateUp");
+				OpenRateScreen();
+			}
+		}
+
 		StartCoroutine(SetCitySpeed());
 		BoottomUIHider.StartMultiplierWatcher();
 		TopUIHider.StartMenuWatcher();

@@ -126,6 +126,24 @@ namespace Host
             return string.Join("\n", texts);
         }
 
+        /// <summary>
+        /// The window manager's active children from bottom to top: each window shown or only active, and whether the
+        /// dark backdrop is on.
+        /// </summary>
+        public string Windows()
+        {
+            var manager = UnityEngine.Object.FindObjectOfType<WindowManager>();
+            if (manager == null) return "no window manager";
+            var layers = Enumerable.Range(0, manager.transform.childCount).Select(manager.transform.GetChild).Where(c => c.gameObject.activeSelf).Select(c =>
+            {
+                var window = c.GetComponent<WindowBase>();
+                if (window != null) return c.name + (window.isShown ? " (shown)" : " (active, not shown)");
+                var image = c.GetComponent<Image>();
+                return c.name + (image != null && image.enabled ? " (on)" : " (off)");
+            });
+            return string.Join(" < ", layers);
+        }
+
         /// <summary>Runs one command line; false when the command quits the game.</summary>
         public bool Run(string line)
         {
@@ -156,6 +174,9 @@ namespace Host
                     break;
                 case "resume":
                     Resume();
+                    break;
+                case "windows":
+                    Output("windows: " + Windows());
                     break;
                 case "screen":
                     Output("--- screen ---\n" + Screen() + "\n--------------");

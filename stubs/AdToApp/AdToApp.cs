@@ -2,7 +2,8 @@
 // An ad service with no network: no ad is ever loaded by itself. A test loads one with Load(type);
 // showInterstitial shows and consumes a loaded ad and raises OnInterstitialStarted; the other events
 // (closed, clicked, rewarded, failed, banner) are raised only by a test's own Raise* calls on
-// AdToAppBinding.callbacks. Calls are logged, except the two queries the game polls every frame.
+// AdToAppBinding.callbacks. Calls are logged; hasInterstitial, which the game polls every frame, only
+// when its answer for a type changes.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -27,6 +28,8 @@ namespace AdToApp
         /// <summary>The delegate the game registered with setCallbacks (tests raise the SDK's events on it).</summary>
         public static AdToAppSDKDelegate callbacks { get; private set; }
         static bool displayed;
+        /// <summary>The last answer of hasInterstitial per type, so only a change is logged.</summary>
+        static readonly Dictionary<string, bool> answered = new Dictionary<string, bool>();
 
         public static void setCallbacks(AdToAppSDKDelegate sdkDelegate)
         {
@@ -38,8 +41,14 @@ namespace AdToApp
 
         public static void start(string adModes, string appId) => Debug.Log("AdToApp: start " + adModes + " " + appId);
 
-        // The two queries are not logged: the game asks them every frame while it waits for an ad.
-        public static bool hasInterstitial(string type) => loaded.ContainsKey(type);
+        public static bool hasInterstitial(string type)
+        {
+            bool has = loaded.ContainsKey(type);
+            if (!answered.TryGetValue(type, out var last) || last != has)
+                Debug.Log("AdToApp: hasInterstitial " + type + " = " + has);
+            answered[type] = has;
+            return has;
+        }
 
         public static bool isInterstitialDisplayed() => displayed;
 
