@@ -11,7 +11,7 @@ namespace Game.Tests
     /// <summary>Ads (job 8) and the local notifications set on pause (job 15).</summary>
     public class AdsTests
     {
-        /// <summary>Moves the interstitial's due time (wall clock) to just now.</summary>
+        /// <summary>Moves the interstitial's due time (wall clock), by default to just past.</summary>
         static void AdDue(double secondsFromNow = -1) =>
             typeof(AdsManager).GetField("needShowAdsTime", BindingFlags.NonPublic | BindingFlags.Instance)
                 .SetValue(AdsManager.instance, DateTime.Now.AddSeconds(secondsFromNow));
@@ -31,13 +31,13 @@ namespace Game.Tests
             using var t = TestGame.AfterTutorial();
             AdToAppBinding.Load("Rewarded");
             CloseAchievement(t);
-            t.Player.Wait(58);
+            t.Player.Wait(59); // 60 s of play
             var offer = t.Game.WindowManager.GetWindow<ShowVideoWindow>();
             Assert.True(offer.isShown);
 
             t.Player.Click("play");
             Assert.False(offer.isShown);
-            Assert.True(AdToAppBinding.isInterstitialDisplayed());
+            Assert.Equal(1, t.Stat.adsShown); // the video started
             AdToAppBinding.callbacks.RaiseRewardedCompleted("AdToApp", "coins", "1");
             CloseAd("Rewarded");
             Assert.True(t.Stat.doubleEarning);
