@@ -6,7 +6,7 @@ namespace Host
 {
     /// <summary>
     /// Plays Unity's part for the game: builds the scene, runs the installer and the frames, and reads the
-    /// player's commands from standard input (wait, swipe, tap, click, send, java, network, pause, resume, quit, screen).
+    /// player's commands from standard input (wait, swipe, tap, click, send, java, network, pause, resume, quit, screen, windows).
     /// `--platform Android` starts it as Android.
     /// </summary>
     public static class Program
