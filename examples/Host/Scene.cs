@@ -196,10 +196,16 @@ namespace Host
             gc.goldDrop = Drop("gold_drop");
             gc.diamondDrop = Drop("diamond_drop");
             gc.popTextSample = Engine.Prefab("pop_text", typeof(TextMesh), typeof(PopText));
-            gc.smult_x2 = Engine.Prefab("smult_x2", typeof(TextMesh), typeof(PopMult));
-            gc.smult_x3 = Engine.Prefab("smult_x3", typeof(TextMesh), typeof(PopMult));
-            gc.smult_x5 = Engine.Prefab("smult_x5", typeof(TextMesh), typeof(PopMult));
-            gc.smult_x20 = Engine.Prefab("smult_x20", typeof(TextMesh), typeof(PopMult));
+            GameObject Mult(string text)
+            {
+                var go = Engine.Prefab("smult_" + text, typeof(TextMesh), typeof(PopMult));
+                go.GetComponent<TextMesh>().text = text;
+                return go;
+            }
+            gc.smult_x2 = Mult("x2");
+            gc.smult_x3 = Mult("x3");
+            gc.smult_x5 = Mult("x5");
+            gc.smult_x20 = Mult("x20");
             gc.mult_X2 = PrefabSprite("mult_X2");
             gc.mult_X3 = PrefabSprite("mult_X3");
             gc.mult_X5 = PrefabSprite("mult_X5");
@@ -223,14 +229,21 @@ namespace Host
             var discountText = Label("DiscountText", discount.transform, 0, -30);
 
             // Bottom panel: the four menu tabs, settings and the bucket.
-            var bottom = Ui("BottomPanel", canvas, 0, -508, Width, 120, typeof(Image), typeof(BottomPanel));
+            // Anchored to the screen's bottom edge (the panel's own bottom on it), the bucket to the right edge, as the
+            // game's slides (GuiController) expect.
+            var bottom = Ui("BottomPanel", canvas, 0, 0, Width, 120, typeof(Image), typeof(BottomPanel));
+            bottom.anchorMin = bottom.anchorMax = bottom.pivot = new Vector2(0.5f, 0);
+            bottom.anchoredPosition = Vector2.zero;
             var panel = bottom.GetComponent<BottomPanel>();
             panel.bottomCase = Named("case", bottom, -240, 0).gameObject;
             panel.bottomAbacus = Named("abacus", bottom, -110, 0).gameObject;
             panel.bottomSafe = Named("safe", bottom, 20, 0).gameObject;
             panel.bottomToilet = Named("toilet", bottom, 150, 0).gameObject;
             panel.settingMenu = Named("Settings", bottom, 260, 0, 80, 80).gameObject;
-            var bucket = Named("bucket", canvas, 100, -380, 100, 100);
+            var bucket = Named("bucket", canvas, 0, 0, 100, 100);
+            var bucketRect = (RectTransform)bucket.transform;
+            bucketRect.anchorMin = bucketRect.anchorMax = new Vector2(1, 0.5f);
+            bucketRect.anchoredPosition = new Vector2(100, -380);
             bucket.gameObject.AddComponent<Bucket>().Content = Ui("content", bucket.transform, 0, 0, 60, 21, typeof(Image)).GetComponent<Image>();
             Label("bucket_name", bucket.transform, 0, -60).gameObject.AddComponent<SAfeNameLocal>();
 

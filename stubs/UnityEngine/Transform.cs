@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Transform and RectTransform: parent and ordered children, local and world
-// position / rotation / scale, Find by path, sibling order. A RectTransform's anchoredPosition is its local x, y
-// (anchors at the parent's centre) and its rect is sizeDelta around a centred pivot.
+// position / rotation / scale, Find by path, sibling order. A RectTransform's anchoredPosition is its pivot's local
+// x, y measured from its anchor point in the parent's rect (the parent's centre by default); its rect is sizeDelta
+// around its pivot.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -168,11 +169,29 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
+
+        /// <summary>The point of the parent's rect that the anchors name (between them at the pivot's place).</summary>
+        Vector2 anchorPoint
+        {
+            get
+            {
+                if (!(parent is RectTransform p)) return Vector2.zero;
+                var r = p.rect;
+                return new Vector2(r.x + r.width * (anchorMin.x + (anchorMax.x - anchorMin.x) * pivot.x),
+                    r.y + r.height * (anchorMin.y + (anchorMax.y - anchorMin.y) * pivot.y));
+            }
+        }
 
         public Vector2 anchoredPosition
         {
-            get => new Vector2(localPosition.x, localPosition.y);
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
+            get => new Vector2(localPosition.x, localPosition.y) - anchorPoint;
+            set
+            {
+                var a = anchorPoint;
+                localPosition = new Vector3(value.x + a.x, value.y + a.y, localPosition.z);
+            }
         }
 
         public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
