@@ -127,18 +127,10 @@ namespace Game.Tests
             Assert.False(countdown.activeSelf);
         }
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void TouchOverUiOrWithTheTableOpenStartsNoGrip(bool tableOpen)
+        /// <summary>A swipe up that starts at this point of the screen.</summary>
+        static void SwipeFrom(TestGame t, float x, float y)
         {
-            using var t = Started();
-            var start = new Vector2(Host.Scene.Width / 2f, Host.Scene.Height * 0.4f);
-            if (tableOpen)
-                t.Player.Click("abacus");
-            else
-                start.y = 60; // over the bottom panel
-            var money = t.Stat.money;
+            var start = new Vector2(x, y);
             Input.Press(start);
             t.Player.Frames(1);
             for (int i = 1; i <= 5; i++)
@@ -148,7 +140,22 @@ namespace Game.Tests
             }
             Input.Release();
             t.Player.Frames(1);
-            Assert.Equal(money, t.Stat.money);
+        }
+
+        [Fact]
+        public void TouchOverUiOrWithTheTableOpenStartsNoGrip()
+        {
+            using var t = Started();
+            var bill = t.Stat.currentBillSize;
+            // At the left edge just above the open table's top (no UI there, open or not); then over the bottom panel.
+            const float edge = 10, aboveTable = 980, bottomPanel = 60;
+            SwipeFrom(t, edge, aboveTable);
+            Assert.Equal(bill, t.Stat.money, 6);
+            SwipeFrom(t, Host.Scene.Width / 2f, bottomPanel);
+            Assert.Equal(bill, t.Stat.money, 6);
+            t.Player.Click("abacus");
+            SwipeFrom(t, edge, aboveTable);
+            Assert.Equal(bill, t.Stat.money, 6);
         }
     }
 }
