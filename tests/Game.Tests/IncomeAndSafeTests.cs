@@ -21,7 +21,7 @@ namespace Game.Tests
             return t;
         }
 
-        /// <summary>A game after the tutorial whose first achievement (shown 1.5 s in) is shared away.</summary>
+        /// <summary>A game after the tutorial whose first achievement window (up about 1.6 s in) is shared away.</summary>
         static TestGame Started(Action<GlobalStat> setup = null)
         {
             UIHidder.hidden.Value = false;
