@@ -101,6 +101,9 @@ namespace Game.Tests
                 Assert.Contains(AppsFlyer.events, e => e.name == "ts_TutorialStat");
                 Assert.True(t.Game.GuiController.ShowTable.Value);
                 t.Player.Click("closeMenu");
+                // The finished tutorial earns an achievement, whose window is shared away first.
+                t.Player.Wait(2);
+                Assert.True(t.Player.Click("fb"));
                 t.Player.Wait(1);
                 var money = t.Stat.money;
                 t.Player.Swipe();
