@@ -67,7 +67,7 @@ public class TableBlock<TData, TPrefab>:IDisposable, ITableBlock where TPrefab :
                 }
             }
 
-            if (visibleList.Count > 0) {
+            if (visibleList.Any(prefab=>!prefab.deleted)) {
                 var minIndex = visibleList.First(prefab=>!prefab.deleted);
                 var maxIndex = visibleList.Last(prefab=>!prefab.deleted);
 
@@ -186,7 +186,7 @@ public class TableBlock<TData, TPrefab>:IDisposable, ITableBlock where TPrefab :
             var prefabView = CreatePrefab();
             _fillMethod(prefabView, _observableData.ElementAt(i));
             prefabView.index = i;
-            visibleList.Insert(0, prefabView);
+            visibleList.Insert(i - viewablePrefabNumber, prefabView);
         }
 
         var removingPrefabs = new List<TPrefab>();
