@@ -79,18 +79,24 @@ namespace UnityEngine
                 c.Sleep();
         }
 
-        internal override void DestroyNow()
+        internal override void DestroyNow() => DestroyNow(true);
+
+        /// <summary>The parent hears OnTransformChildrenChanged, unless it goes too (<paramref name="tellParent"/> false).</summary>
+        void DestroyNow(bool tellParent)
         {
             if (destroyed) return;
             if (activeInHierarchy) Deactivate();
             foreach (var child in transform.children.ToList())
-                child.gameObject.DestroyNow();
+                child.gameObject.DestroyNow(false);
             foreach (var c in components.ToList())
                 c.Dispose();
-            if (transform.parent != null)
+            var parent = transform.parent;
+            if (parent != null)
                 transform.Detach();
             destroyed = true;
             Engine.Unregister(this);
+            if (tellParent)
+                parent?.ChildrenChanged();
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

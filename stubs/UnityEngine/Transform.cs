@@ -65,7 +65,7 @@ namespace UnityEngine
             _parent = null;
         }
 
-        void ChildrenChanged()
+        internal void ChildrenChanged()
         {
             if (destroyed || !gameObject.activeInHierarchy) return;
             foreach (var c in gameObject.components.OfType<MonoBehaviour>().ToList())
