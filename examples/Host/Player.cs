@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -126,6 +128,29 @@ namespace Host
             return string.Join("\n", texts);
         }
 
+        /// <summary>
+        /// An active object (by name or the end of its path): where it sits, its size and scale, its components'
+        /// public values and its children's places.
+        /// </summary>
+        public string Inspect(string name)
+        {
+            var t = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(x => x.name == name || x.path.EndsWith("/" + name));
+            if (t == null) return "no active object named " + name;
+            var lines = new List<string> { t.path + ": position " + V(t.localPosition) + " scale " + V(t.localScale) + (t is RectTransform r ? " size " + V(r.sizeDelta) : "") };
+            foreach (var c in t.GetComponents<Component>().Where(c => !(c is Transform)))
+            {
+                var values = c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
+                    .Where(f => f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string) || f.FieldType == typeof(Color))
+                    .Select(f => f.Name + "=" + f.GetValue(c));
+                lines.Add("  " + c.GetType().Name + " " + string.Join(" ", values));
+            }
+            if (t.childCount > 0)
+                lines.Add("  children: " + string.Join(", ", t.Cast<Transform>().Select(c => c.name + " " + V(c.localPosition))));
+            return string.Join("\n", lines);
+        }
+
+        static string V(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "({0:0.###}, {1:0.###})", v.x, v.y);
+
         /// <summary>Runs one command line; false when the command quits the game.</summary>
         public bool Run(string line)
         {
@@ -156,6 +181,9 @@ namespace Host
                     break;
                 case "resume":
                     Resume();
+                    break;
+                case "inspect":
+                    if (parts.Length > 1) Output(Inspect(string.Join(" ", parts.Skip(1))));
                     break;
                 case "screen":
                     Output("--- screen ---\n" + Screen() + "\n--------------");

@@ -6,8 +6,8 @@ namespace Host
 {
     /// <summary>
     /// Plays Unity's part for the game: builds the scene, runs the installer and the frames, and reads the
-    /// player's commands from standard input (wait, swipe, tap, click, send, pause, resume, quit, screen).
-    /// `--platform Android` starts it as Android.
+    /// player's commands from standard input (wait, swipe, tap, click, send, pause, resume, quit, screen, inspect).
+    /// `--platform Android` starts it as Android, `--screen 768x1024` on a screen of that size (an iPad's).
     /// </summary>
     public static class Program
     {
@@ -16,6 +16,12 @@ namespace Host
             var platform = args.SkipWhile(a => a != "--platform").Skip(1).FirstOrDefault();
             if (platform != null)
                 Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), platform, true);
+            var screen = args.SkipWhile(a => a != "--screen").Skip(1).FirstOrDefault()?.Split('x');
+            if (screen != null)
+            {
+                Scene.ScreenWidth = int.Parse(screen[0]);
+                Scene.ScreenHeight = int.Parse(screen[1]);
+            }
 
             Scene.Load();
             var player = new Player { Realtime = true };

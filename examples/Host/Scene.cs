@@ -31,11 +31,14 @@ namespace Host
     {
         public const int Width = 640, Height = 1136;
 
+        /// <summary>The device's screen in pixels; the canvas keeps the layout size above.</summary>
+        public static int ScreenWidth = Width, ScreenHeight = Height;
+
         public static Game Load(OligarchType type = OligarchType.Tramp, bool tutorial = true)
         {
             Engine.Reset();
-            Screen.width = Width;
-            Screen.height = Height;
+            Screen.width = ScreenWidth;
+            Screen.height = ScreenHeight;
             Engine.BeginLoad();
             FillStore();
             var installer = Build(type, tutorial);
@@ -132,6 +135,10 @@ namespace Host
             var camera = Go("Main Camera", null, typeof(Camera), typeof(CameraAdjuster));
             camera.tag = "MainCamera";
             camera.transform.localPosition = new Vector3(0, 0, -10);
+            // The camera of the "money" layer (the bills), sized for the layout's screen.
+            var moneyCamera = Go("Money Camera", null, typeof(Camera));
+            moneyCamera.layer = LayerMask.NameToLayer("money");
+            moneyCamera.transform.localPosition = new Vector3(0, 0, -10);
             Go("EventSystem", null, typeof(EventSystem));
 
             // The game's controllers.
@@ -222,15 +229,17 @@ namespace Host
             var discount = Button<DiscountScript>("discount", canvas, 500, 380, 120, 60);
             var discountText = Label("DiscountText", discount.transform, 0, -30);
 
-            // Bottom panel: the four menu tabs, settings and the bucket.
-            var bottom = Ui("BottomPanel", canvas, 0, -508, Width, 120, typeof(Image), typeof(BottomPanel));
+            // Bottom panel: the four menu tabs, settings and the bucket. The game slides the panel by its y from
+            // the screen's bottom edge and the bucket by its x from the right edge, so each hangs from an anchor there.
+            var bottomAnchor = Ui("bottomAnchor", canvas, 0, -Height / 2f + 60, Width, 0);
+            var bottom = Ui("BottomPanel", bottomAnchor, 0, 0, Width, 120, typeof(Image), typeof(BottomPanel));
             var panel = bottom.GetComponent<BottomPanel>();
             panel.bottomCase = Named("case", bottom, -240, 0).gameObject;
             panel.bottomAbacus = Named("abacus", bottom, -110, 0).gameObject;
             panel.bottomSafe = Named("safe", bottom, 20, 0).gameObject;
             panel.bottomToilet = Named("toilet", bottom, 150, 0).gameObject;
             panel.settingMenu = Named("Settings", bottom, 260, 0, 80, 80).gameObject;
-            var bucket = Named("bucket", canvas, 100, -380, 100, 100);
+            var bucket = Named("bucket", Ui("bucketAnchor", canvas, Width / 2f, -380, 0, 0), 100, 0, 100, 100);
             bucket.gameObject.AddComponent<Bucket>().Content = Ui("content", bucket.transform, 0, 0, 60, 21, typeof(Image)).GetComponent<Image>();
             Label("bucket_name", bucket.transform, 0, -60).gameObject.AddComponent<SAfeNameLocal>();
 
@@ -314,7 +323,9 @@ namespace Host
 
             var invite = Window<InviteFriendsWindow>("InviteFriendsWindow", windows);
             invite.content = Ui("content", invite.transform, 0, 0, 500, 600);
+            invite.content.gameObject.AddComponent<FastVerticalLayoutWithContentSizeFitter>().Height = 50;
             invite.entrySample = Engine.Prefab("friend", typeof(RectTransform), typeof(Image), typeof(Button));
+            ((RectTransform)invite.entrySample.transform).sizeDelta = new Vector2(480, 50);
             Label("name", invite.entrySample.transform, 0, 0);
 
             var more = Window<MoreMoneyWindow>("MoreMoneyWindow", windows);
