@@ -31,11 +31,14 @@ namespace Host
     {
         public const int Width = 640, Height = 1136;
 
+        /// <summary>The device's screen in pixels; the canvas keeps the layout size above.</summary>
+        public static int ScreenWidth = Width, ScreenHeight = Height;
+
         public static Game Load(OligarchType type = OligarchType.Tramp, bool tutorial = true)
         {
             Engine.Reset();
-            Screen.width = Width;
-            Screen.height = Height;
+            Screen.width = ScreenWidth;
+            Screen.height = ScreenHeight;
             Engine.BeginLoad();
             FillStore();
             var installer = Build(type, tutorial);
@@ -132,6 +135,10 @@ namespace Host
             var camera = Go("Main Camera", null, typeof(Camera), typeof(CameraAdjuster));
             camera.tag = "MainCamera";
             camera.transform.localPosition = new Vector3(0, 0, -10);
+            // The camera of the "money" layer (the bills), sized for the layout's screen.
+            var moneyCamera = Go("Money Camera", null, typeof(Camera));
+            moneyCamera.layer = LayerMask.NameToLayer("money");
+            moneyCamera.transform.localPosition = new Vector3(0, 0, -10);
             Go("EventSystem", null, typeof(EventSystem));
 
             // The game's controllers.
@@ -327,7 +334,9 @@ namespace Host
 
             var invite = Window<InviteFriendsWindow>("InviteFriendsWindow", windows);
             invite.content = Ui("content", invite.transform, 0, 0, 500, 600);
+            invite.content.gameObject.AddComponent<FastVerticalLayoutWithContentSizeFitter>().Height = 50;
             invite.entrySample = Engine.Prefab("friend", typeof(RectTransform), typeof(Image), typeof(Button));
+            ((RectTransform)invite.entrySample.transform).sizeDelta = new Vector2(480, 50);
             Label("name", invite.entrySample.transform, 0, 0);
 
             var more = Window<MoreMoneyWindow>("MoreMoneyWindow", windows);
