@@ -25,6 +25,8 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveDir);
             Debug.output = null;
             Debug.lines.Clear();
+            // The game's chances (golden bill, drops, sounds) draw the same numbers on every run.
+            UnityEngine.Random.InitState(1);
             AdsManager.forceBlockAds = false;
             AdsManager.TimeWait = 0;
             Game = Scene.Load(type, tutorial);
