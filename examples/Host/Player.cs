@@ -94,17 +94,8 @@ namespace Host
         /// <summary>UnitySendMessage: a native plugin's answer to a method of the named object.</summary>
         public void Send(string objectName, string method, string text)
         {
-            var go = GameObject.Find(objectName);
-            if (go == null)
-            {
+            if (!Engine.UnitySendMessage(objectName, method, text))
                 Output("no object named " + objectName);
-                return;
-            }
-            foreach (var c in go.GetComponents<MonoBehaviour>())
-            {
-                var m = c.GetType().GetMethod(method, new[] { typeof(string) });
-                m?.Invoke(c, new object[] { text });
-            }
             Frames(1);
         }
 

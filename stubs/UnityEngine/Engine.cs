@@ -113,15 +113,28 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        /// <summary>Sends OnApplicationPause(bool) to every active component that declares it.</summary>
+        /// <summary>Sends OnApplicationPause(bool) to every component that declares it.</summary>
         public static void Pause(bool paused) => Broadcast("OnApplicationPause", paused);
 
         public static void Quit() => Broadcast("OnApplicationQuit");
 
+        /// <summary>
+        /// What a native plugin's UnitySendMessage does: calls the method, with the text, on the components of the
+        /// active object of that name. False when there is no such object.
+        /// </summary>
+        public static bool UnitySendMessage(string objectName, string methodName, string message)
+        {
+            var go = GameObject.Find(objectName);
+            if (go == null) return false;
+            foreach (var c in go.components.OfType<MonoBehaviour>().ToList())
+                Message.Send(c, methodName, message);
+            return true;
+        }
+
         static void Broadcast(string method, params object[] args)
         {
             foreach (var b in objects.ToList().SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList())
-                if (b && b.isActiveAndEnabled)
+                if (b)
                     Message.Send(b, method, args);
         }
 

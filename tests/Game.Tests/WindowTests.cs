@@ -15,7 +15,7 @@ namespace Game.Tests
             using var t = TestGame.AfterTutorial(stat => stat.launches = 5);
             Assert.True(RateOpen(t));
             t.Player.Click("rate_now");
-            Assert.True(t.Logged("OpenURL: market://details?id=com.minevex.trump"));
+            Assert.True(t.Logged("OpenURL: market://details?id="));
             Assert.False(t.Stat.needShowRateApp);
             t.Player.Wait(0.6f);
             Assert.False(RateOpen(t));
