@@ -326,6 +326,11 @@ namespace Host
             fb.onClick.AddListener(achievement.ClickFB);
             fb.gameObject.AddComponent<ENG_NOT_VK>();
 
+            // The iOS build's own achievement and leaderboard buttons.
+            var ios = Go("AchievControlIOS", achievement.transform, typeof(RectTransform), typeof(AchievControlIOS)).GetComponent<AchievControlIOS>();
+            Button<Button>("ios_achievements", ios.transform, -100, -320).onClick.AddListener(ios.OnAchiev);
+            Button<Button>("ios_leaderboards", ios.transform, 100, -320).onClick.AddListener(ios.OnLider);
+
             var goodJob = Window<GoodJobWindows>("GoodJobWindows", windows);
             goodJob.title = Label("title", goodJob.transform, 0, 200);
             goodJob.description = Label("description", goodJob.transform, 0, 0);
