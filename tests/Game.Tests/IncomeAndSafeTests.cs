@@ -106,6 +106,23 @@ namespace Game.Tests
             Assert.InRange(t.Stat.currentBucket, 0, 0.1);
         }
 
+        [Fact]
+        public void AnOligarchGameSwipesAndShowsTheSafeOnItsSmoothGaugeAndGoldBar()
+        {
+            UIHidder.hidden.Value = false;
+            using var t = TestGame.AfterTutorial(s => s.currentBucket = 25, OligarchType.Oligarch);
+            t.Player.Wait(3);
+            Assert.True(t.Player.Click("fb"));
+            t.Player.Wait(1);
+            var money = t.Stat.money;
+            t.Player.Swipe();
+            Assert.Equal(money + t.Stat.currentBillSize, t.Stat.money, 6);
+            // Half full: the gauge sits halfway between 21 and 67, the bar at 8 of its 17 steps.
+            Assert.Equal(44, UnityEngine.Object.FindObjectOfType<Bucket>().Content.rectTransform.sizeDelta.y, 2);
+            t.Player.Click("bucket");
+            Assert.Equal(8 / 17f * 373.9f, t.Game.Installer.SafeProgressGold.rectTransform.sizeDelta.x, 2);
+        }
+
         [Theory]
         [InlineData(100, 0, 50, 0)]
         [InlineData(100, 2, 84.5, 34.5)]
