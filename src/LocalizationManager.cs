@@ -99,8 +99,12 @@ public static class LocalizationManager
         {
             InitializeOnlyEng();
         }
-
-        return String.Empty;
+        // The English strings are read aside; GetString keeps serving the device's language.
+        var deviceStrings = strings;
+        InitializeOnlyEng();
+        var engStrings = strings;
+        strings = deviceStrings;
+        return engStrings.ContainsKey(id) ? engStrings[id] : String.Empty;
     }
 
     /// <summary>

@@ -130,6 +130,7 @@ namespace Game.Tests
         public void SpeedUpPaysCrystalsOrOffersAPack()
         {
             Assert.Equal(85, SpeedUpWindow.CalculateCost(DateTime.Now.AddMinutes(59.5)));
+            using var language = new Language("ru_RU.UTF-8"); // the crystal event names the item in English
             using var t = TestGame.AfterTutorial(s => { s.money = 1e9; s.passiveUpgradesLevels[4] = 1; s.passiveUpgradesLevels[5] = 1; });
             t.Player.Click("case");
             t.Player.Click("passiveUpgradeIcon4/button");
@@ -139,6 +140,8 @@ namespace Game.Tests
             Assert.Equal(cost.ToString(), t.Game.Installer.SpeedUpCost.text);
             t.Player.Click("speed_up_do");
             Assert.Equal(200 - cost, t.Stat.hardMoney.value);
+            Assert.Equal("Coffee shop", LocalyticsUnity.Localytics.events.Last(e => e.name == "Crystal dec").attributes["Name"]);
+            Assert.Equal("Кофейня", LocalizationManager.GetString("passive_upgrade_4"));
             Assert.Equal(2, t.Stat.GetUpgradeLevel(4, Type.Passive));
 
             // 20 hours cost 467 crystals, more than the 169 left: the 1000-crystal pack (2) is offered.
