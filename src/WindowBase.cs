@@ -56,6 +56,8 @@ public class WindowBase : MonoBehaviour
 
 	public void Show()
 	{
+		// A window shown again within 0.5 s of its close must not be disabled by that close.
+		StopAllCoroutines();
 		animator.SetBool("shown", true);
 		isShown = true;
 

@@ -118,5 +118,24 @@ namespace Game.Tests
             Assert.False(WindowManager.AnyWindowShowed());
             Assert.Equal(1, closed);
         }
+
+        [Fact]
+        public void AchievementsReachedAtOnceShowOneWindowAfterTheOtherThenTheGameGoesOn()
+        {
+            using var language = new Language("en_US.UTF-8");
+            using var t = TestGame.AfterTutorial(s => s.money_sum = 300_000); // the tutorial's, 100K and 250K
+            var window = t.Game.WindowManager.GetWindow<AchievementWindow>();
+            for (int shown = 0; shown < 3; shown++)
+            {
+                t.Player.Wait(2.5f);
+                Assert.True(window.gameObject.activeSelf && window.isShown);
+                t.Player.Click("fb");
+            }
+            t.Player.Wait(1);
+            Assert.False(t.Game.Installer.Darken.enabled);
+            var money = t.Stat.money;
+            t.Player.Swipe();
+            Assert.True(t.Stat.money > money);
+        }
     }
 }
