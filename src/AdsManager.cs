@@ -192,10 +192,12 @@ public class AdsManager : MonoBehaviour
 		{
 			return;
 		}
+		AdToApp.AdToAppBinding.showBanner("bottom", "320x50");
 	}
 
 	public void HideBanner()
 	{
+		AdToApp.AdToAppBinding.removeAllBanners();
 	}
 
 	public void onVideoLoaded()

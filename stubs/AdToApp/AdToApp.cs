@@ -1,11 +1,13 @@
 // Stand-in for the AdToApp ad SDK (AdToAppBinding, AdToAppLogLevel, AdToAppSDKDelegate).
-// An ad service with no network: no ad is ever loaded by itself. A test loads one with Load(type);
-// showInterstitial shows and consumes a loaded ad and raises OnInterstitialStarted; the other events
-// (closed, clicked, rewarded, failed, banner) are raised only by a test's own Raise* calls on
-// AdToAppBinding.callbacks. Calls are logged; hasInterstitial, which the game polls every frame, only
-// when its answer for a type changes.
+// A plain ad service, online unless the device has no network (Application.internetReachability): a moment after
+// start it has an ad of each type the modes name (Image, Video, Rewarded) loaded, raising OnFirstInterstitialLoad
+// for the first, and it loads the next ad of a type a moment after one is shown. A shown ad plays for a few seconds
+// of game time, a rewarded one then raises OnRewardedCompleted, and it closes (OnInterstitialClosed). The banner
+// calls are logged and a shown banner raises OnBannerLoad. Calls are logged; hasInterstitial, which the game polls
+// every frame, only when its answer for a type changes.
 using System;
 using System.Collections.Generic;
+using UniRx;
 using UnityEngine;
 
 namespace AdToApp
@@ -23,13 +25,18 @@ namespace AdToApp
 
     public static class AdToAppBinding
     {
-        /// <summary>Loaded ads: type → provider that served it.</summary>
-        static readonly Dictionary<string, string> loaded = new Dictionary<string, string>();
-        /// <summary>The delegate the game registered with setCallbacks (tests raise the SDK's events on it).</summary>
+        const string Provider = "AdToApp";
+        /// <summary>Seconds of game time until an ad is loaded, and that a shown ad plays.</summary>
+        const double LoadTime = 1, PlayTime = 5;
+
+        static readonly HashSet<string> loaded = new HashSet<string>();
+        /// <summary>The delegate the game registered with setCallbacks.</summary>
         public static AdToAppSDKDelegate callbacks { get; private set; }
-        static bool displayed;
+        static bool displayed, anyLoaded;
         /// <summary>The last answer of hasInterstitial per type, so only a change is logged.</summary>
         static readonly Dictionary<string, bool> answered = new Dictionary<string, bool>();
+
+        static bool Online => Application.internetReachability != NetworkReachability.NotReachable;
 
         public static void setCallbacks(AdToAppSDKDelegate sdkDelegate)
         {
@@ -39,11 +46,18 @@ namespace AdToApp
 
         public static void setLogLevel(AdToAppLogLevel level) => Debug.Log("AdToApp: setLogLevel " + level);
 
-        public static void start(string adModes, string appId) => Debug.Log("AdToApp: start " + adModes + " " + appId);
+        /// <summary>Starts the service: every ad type that <paramref name="adModes"/> names is loaded a moment later.</summary>
+        public static void start(string adModes, string appId)
+        {
+            Debug.Log("AdToApp: start " + adModes + " " + appId);
+            foreach (var type in new[] { "Image", "Video", "Rewarded" })
+                if (adModes.Contains(type))
+                    LoadLater(type);
+        }
 
         public static bool hasInterstitial(string type)
         {
-            bool has = loaded.ContainsKey(type);
+            bool has = Online && loaded.Contains(type);
             if (!answered.TryGetValue(type, out var last) || last != has)
                 Debug.Log("AdToApp: hasInterstitial " + type + " = " + has);
             answered[type] = has;
@@ -52,42 +66,64 @@ namespace AdToApp
 
         public static bool isInterstitialDisplayed() => displayed;
 
-        /// <summary>Shows a loaded ad of this type (and consumes it); false when none is loaded.</summary>
+        /// <summary>Shows a loaded ad of this type while online: it plays, then closes; false when none can be shown.</summary>
         public static bool showInterstitial(string type)
         {
-            if (!loaded.TryGetValue(type, out var provider))
-            {
-                Debug.Log("AdToApp: showInterstitial " + type + " = False (no ad loaded)");
-                return false;
-            }
+            bool shown = !displayed && hasInterstitial(type);
+            Debug.Log("AdToApp: showInterstitial " + type + " = " + shown);
+            if (!shown) return false;
             loaded.Remove(type);
             displayed = true;
-            Debug.Log("AdToApp: showInterstitial " + type + " = True (" + provider + ")");
-            callbacks?.RaiseInterstitialStarted(type, provider);
+            callbacks?.Raise("OnInterstitialStarted", d => d.OnInterstitialStarted?.Invoke(type, Provider));
+            Observable.Timer(TimeSpan.FromSeconds(PlayTime)).Subscribe(_ =>
+            {
+                if (type == "Rewarded")
+                    callbacks?.Raise("OnRewardedCompleted", d => d.OnRewardedCompleted?.Invoke(Provider, "coins", "1"));
+                displayed = false;
+                callbacks?.Raise("OnInterstitialClosed", d => d.OnInterstitialClosed?.Invoke(type, Provider));
+            });
+            LoadLater(type);
             return true;
         }
 
-        /// <summary>Test API: the ad network delivers an ad of this type (e.g. "Image", "Video", "Rewarded").</summary>
-        public static void Load(string type, string provider = "AdToApp")
+        public static void showBanner(string position, string size)
         {
-            loaded[type] = provider;
-            Debug.Log("AdToApp: loaded " + type + " from " + provider);
+            Debug.Log("AdToApp: showBanner " + position + " " + size);
+            callbacks?.Raise("OnBannerLoad", d => d.OnBannerLoad?.Invoke());
         }
 
-        internal static void Closed() => displayed = false;
+        public static void removeAllBanners() => Debug.Log("AdToApp: removeAllBanners");
+
+        /// <summary>The app has quit (Engine.Reset): no ad is loaded or displayed.</summary>
+        internal static void Reset()
+        {
+            loaded.Clear();
+            answered.Clear();
+            displayed = anyLoaded = false;
+        }
+
+        static void LoadLater(string type) =>
+            Observable.Timer(TimeSpan.FromSeconds(LoadTime)).Subscribe(_ =>
+            {
+                loaded.Add(type);
+                Debug.Log("AdToApp: loaded " + type);
+                if (anyLoaded) return;
+                anyLoaded = true;
+                callbacks?.Raise("OnFirstInterstitialLoad", d => d.OnFirstInterstitialLoad?.Invoke(type, Provider));
+            });
     }
 
     public class AdToAppSDKDelegate
     {
-        public event Action OnBannerLoad;
-        public event Action<string> OnBannerFailedToLoad;
-        public event Action OnBannerClicked;
-        public event Action<string, string> OnFirstInterstitialLoad;
-        public event Action<string, string> OnInterstitialStarted;
-        public event Action<string, string> OnInterstitialClosed;
-        public event Action<string, string> OnInterstitialClicked;
-        public event Action<string, string> OnInterstitialFailedToAppear;
-        public event Action<string, string, string> OnRewardedCompleted;
+        public Action OnBannerLoad;
+        public Action<string> OnBannerFailedToLoad;
+        public Action OnBannerClicked;
+        public Action<string, string> OnFirstInterstitialLoad;
+        public Action<string, string> OnInterstitialStarted;
+        public Action<string, string> OnInterstitialClosed;
+        public Action<string, string> OnInterstitialClicked;
+        public Action<string, string> OnInterstitialFailedToAppear;
+        public Action<string, string, string> OnRewardedCompleted;
 
         public static AdToAppSDKDelegate CreateInstance(MonoBehaviour owner)
         {
@@ -95,41 +131,11 @@ namespace AdToApp
             return new AdToAppSDKDelegate();
         }
 
-        // Test API: the ad network's callbacks, as the SDK would deliver them.
-
-        public void RaiseBannerLoad() => Raise("OnBannerLoad", () => OnBannerLoad?.Invoke());
-
-        public void RaiseBannerFailedToLoad(string error) => Raise("OnBannerFailedToLoad " + error, () => OnBannerFailedToLoad?.Invoke(error));
-
-        public void RaiseBannerClicked() => Raise("OnBannerClicked", () => OnBannerClicked?.Invoke());
-
-        public void RaiseFirstInterstitialLoad(string type, string provider) =>
-            Raise("OnFirstInterstitialLoad " + type + " " + provider, () => OnFirstInterstitialLoad?.Invoke(type, provider));
-
-        public void RaiseInterstitialStarted(string type, string provider) =>
-            Raise("OnInterstitialStarted " + type + " " + provider, () => OnInterstitialStarted?.Invoke(type, provider));
-
-        /// <summary>The displayed ad is closed: no ad is displayed any more.</summary>
-        public void RaiseInterstitialClosed(string type, string provider)
-        {
-            AdToAppBinding.Closed();
-            Raise("OnInterstitialClosed " + type + " " + provider, () => OnInterstitialClosed?.Invoke(type, provider));
-        }
-
-        public void RaiseInterstitialClicked(string type, string provider) =>
-            Raise("OnInterstitialClicked " + type + " " + provider, () => OnInterstitialClicked?.Invoke(type, provider));
-
-        public void RaiseInterstitialFailedToAppear(string type, string provider) =>
-            Raise("OnInterstitialFailedToAppear " + type + " " + provider, () => OnInterstitialFailedToAppear?.Invoke(type, provider));
-
-        public void RaiseRewardedCompleted(string provider, string currencyName, string currencyValue) =>
-            Raise("OnRewardedCompleted " + provider + " " + currencyName + " " + currencyValue,
-                () => OnRewardedCompleted?.Invoke(provider, currencyName, currencyValue));
-
-        static void Raise(string what, Action raise)
+        /// <summary>Delivers one of the SDK's callbacks to the game, logged.</summary>
+        internal void Raise(string what, Action<AdToAppSDKDelegate> raise)
         {
             Debug.Log("AdToApp: " + what);
-            raise();
+            raise(this);
         }
     }
 }

@@ -43,6 +43,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Social.Reset();
+            AdToApp.AdToAppBinding.Reset();
             frameCount = 0;
             loading = false;
         }

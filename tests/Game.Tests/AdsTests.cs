@@ -23,13 +23,10 @@ namespace Game.Tests
             t.Player.Click("fb");
         }
 
-        static void CloseAd(string type) => AdToAppBinding.callbacks.RaiseInterstitialClosed(type, "AdToApp");
-
         [Fact]
         public void ReadyVideoIsOfferedAndItsRewardDoublesEarnings()
         {
             using var t = TestGame.AfterTutorial();
-            AdToAppBinding.Load("Rewarded");
             CloseAchievement(t);
             t.Player.Wait(59); // 60 s of play
             var offer = t.Game.WindowManager.GetWindow<ShowVideoWindow>();
@@ -38,9 +35,10 @@ namespace Game.Tests
             t.Player.Click("play");
             Assert.False(offer.isShown);
             Assert.Equal(1, t.Stat.adsShown); // the video started
-            AdToAppBinding.callbacks.RaiseRewardedCompleted("AdToApp", "coins", "1");
-            CloseAd("Rewarded");
+            Assert.False(t.Stat.doubleEarning);
+            t.Player.Wait(5.1f); // it plays, rewards and closes
             Assert.True(t.Stat.doubleEarning);
+            Assert.False(AdToAppBinding.isInterstitialDisplayed());
             Assert.Single(t.Stat.ads_revenue_end_time_list);
         }
 
@@ -48,9 +46,7 @@ namespace Game.Tests
         public void InterstitialWaitsForItsTimeAndBlocksAdsUntilClosedOrTouched()
         {
             using var t = TestGame.AfterTutorial();
-            t.Player.Wait(1.5f);
-            AdToAppBinding.Load("Image");
-            t.Player.Frames(5);
+            t.Player.Wait(1.5f); // the ads are loaded
             Assert.Equal(0, t.Stat.adsShown); // 15 s after the tutorial first
 
             AdDue();
@@ -59,11 +55,10 @@ namespace Game.Tests
             Assert.Equal(1, t.Stat.interstitial_index);
             Assert.True(AdsManager.forceBlockAds);
 
-            AdToAppBinding.Load("Video"); // index 1: a video, and the "hate ads" dialog
-            AdDue();
+            AdDue(); // index 1: a video, and the "hate ads" dialog
             t.Player.Frames(2);
             Assert.Equal(1, t.Stat.adsShown);
-            CloseAd("Image");
+            t.Player.Wait(5); // the ad closes by itself
             Assert.False(AdsManager.forceBlockAds);
             t.Player.Frames(2);
             Assert.Equal(1, t.Stat.adsShown); // the interval starts again on close
@@ -75,7 +70,6 @@ namespace Game.Tests
             t.Player.Wait(2.1f); // the dialog holds touches for 2 s
             t.Player.Tap();
             Assert.False(AdsManager.forceBlockAds);
-            CloseAd("Video");
         }
 
         [Theory]
@@ -87,13 +81,22 @@ namespace Game.Tests
             using var t = situation == "tutorial" ? new TestGame()
                 : TestGame.AfterTutorial(stat => stat.inappPurchased = situation == "purchased");
             t.Player.Wait(1.5f);
-            AdToAppBinding.Load("Image");
             // A due time more than twice the interval (120 s) away is taken as a clock change.
             AdDue(situation == "clock moved back" ? 1000 : -1);
             t.Player.Frames(3);
             Assert.Equal(shown ? 1 : 0, t.Stat.adsShown);
-            if (!shown) AdToAppBinding.showInterstitial("Image"); // leaves no ad loaded
-            CloseAd("Image");
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnOpenTableShowsTheBannerButNotToAPayer(bool payer)
+        {
+            using var t = TestGame.AfterTutorial(stat => stat.inappPurchased = payer);
+            t.Player.Click("case");
+            Assert.Equal(!payer, t.Logged("AdToApp: showBanner"));
+            t.Player.Click("closeMenu");
+            Assert.True(t.Logged("AdToApp: removeAllBanners"));
         }
 
         [Fact]
@@ -101,8 +104,13 @@ namespace Game.Tests
         {
             using var t = TestGame.AfterTutorial();
             var bill = t.Stat.currentBillSize;
-            AdToAppBinding.callbacks.RaiseRewardedCompleted("AdToApp", "coins", "1");
-            AdToAppBinding.callbacks.RaiseRewardedCompleted("AdToApp", "coins", "1");
+            CloseAchievement(t);
+            for (int video = 0; video < 2; video++)
+            {
+                t.Player.Wait(1.1f); // a video is loaded
+                AdsManager.instance.ShowVideo();
+                t.Player.Wait(5.1f);
+            }
             var ends = t.Stat.ads_revenue_end_time_list;
             Assert.Single(ends);
             Assert.InRange(ends[0] - Utils.GetCurrentTime(), 299, 300);
@@ -120,19 +128,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithNoVideoReadyThereIsNoOfferAndPlayAsksToCheckTheConnection()
+        public void OfflineThereIsNoOfferAndPlayAsksToCheckTheConnection()
         {
-            using var t = TestGame.AfterTutorial();
-            CloseAchievement(t);
-            t.Player.Wait(59);
-            Assert.False(WindowManager.AnyWindowShowed());
+            try
+            {
+                using var t = TestGame.AfterTutorial();
+                Application.internetReachability = NetworkReachability.NotReachable;
+                CloseAchievement(t);
+                t.Player.Wait(59);
+                Assert.False(WindowManager.AnyWindowShowed());
 
-            t.Game.WindowManager.ShowWindow<ShowVideoWindow>(null);
-            t.Player.Wait(0.6f);
-            t.Player.Click("play");
-            t.Player.Wait(0.5f);
-            Assert.Equal(LocalizationManager.GetString("message_check_internet"), t.Game.Installer.Message.IconText.text.Replace("\n", " "));
-            Assert.False(t.Stat.doubleEarning);
+                t.Game.WindowManager.ShowWindow<ShowVideoWindow>(null);
+                t.Player.Wait(0.6f);
+                t.Player.Click("play");
+                t.Player.Wait(0.5f);
+                Assert.Equal(LocalizationManager.GetString("message_check_internet"), t.Game.Installer.Message.IconText.text.Replace("\n", " "));
+                t.Player.Wait(5.1f);
+                Assert.False(t.Stat.doubleEarning);
+            }
+            finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
         }
 
         /// <summary>The notifications set in the log: group → (delay, title, body).</summary>
