@@ -15,7 +15,6 @@ namespace AdToApp
     [Flags]
     public enum AdToAppLogLevel
     {
-        None = 0,
         Error = 1,
         Warning = 2,
         Info = 4,
@@ -31,7 +30,7 @@ namespace AdToApp
 
         static readonly HashSet<string> loaded = new HashSet<string>();
         /// <summary>The delegate the game registered with setCallbacks.</summary>
-        public static AdToAppSDKDelegate callbacks { get; private set; }
+        static AdToAppSDKDelegate callbacks;
         static bool displayed, anyLoaded;
         /// <summary>The last answer of hasInterstitial per type, so only a change is logged.</summary>
         static readonly Dictionary<string, bool> answered = new Dictionary<string, bool>();
