@@ -13,24 +13,17 @@ public static class PersistentData
 	public static void Save<T>(T obj, string key)
 	{
 		string path = PathFor(key, false);
-		string temp = path + ".tmp";
 		try
 		{
 			Directory.CreateDirectory(Application.persistentDataPath);
-			// Written beside the old file first, so a failed write never leaves half a save.
-			using (var stream = File.Create(temp))
+			using (var stream = File.Create(path))
 			{
 				new DataContractSerializer(typeof(T)).WriteObject(stream, obj);
 			}
-			File.Move(temp, path, true);
 		}
 		catch (Exception e)
 		{
 			Debug.LogError("Could not save " + key + ": " + e.Message);
-			if (File.Exists(temp))
-			{
-				File.Delete(temp);
-			}
 		}
 	}
 
