@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public static float time => (float)exactTime;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime => deltaTime;
         public static float realtimeSinceStartup => (float)exactRealtime;
         public static float timeScale = 1;
 
@@ -40,14 +39,11 @@ namespace UnityEngine
         Began,
         Moved,
         Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public struct Touch
     {
-        public int fingerId { get; internal set; }
-        public Vector2 position { get; internal set; }
         public TouchPhase phase { get; internal set; }
     }
 
@@ -71,9 +67,7 @@ namespace UnityEngine
 
         public static Touch[] touches => touchCount == 0
             ? new Touch[0]
-            : new[] { new Touch { fingerId = 0, position = mousePosition, phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : moved ? TouchPhase.Moved : TouchPhase.Stationary } };
-
-        public static Touch GetTouch(int index) => touches[index];
+            : new[] { new Touch { phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : moved ? TouchPhase.Moved : TouchPhase.Stationary } };
 
         public static void Press(Vector2 position)
         {
@@ -139,10 +133,8 @@ namespace UnityEngine
     {
         Belarusian = 2,
         English = 10,
-        German = 15,
         Russian = 30,
-        Ukrainian = 37,
-        Unknown = 42
+        Ukrainian = 37
     }
 
     public enum NetworkReachability
@@ -188,15 +180,10 @@ namespace UnityEngine
             }
         }
 
-        public static readonly List<string> openedUrls = new List<string>();
-
         public static void OpenURL(string url)
         {
-            openedUrls.Add(url);
             Debug.Log("OpenURL: " + url);
         }
-
-        public static void Quit() => Engine.Quit();
     }
 
     public static class Debug
@@ -207,7 +194,6 @@ namespace UnityEngine
         public static void Log(object message) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogException(Exception e) => Write("Exception: ", e);
 
         static void Write(string kind, object message)
         {
@@ -224,7 +210,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier => Environment.MachineName.GetHashCode().ToString("x8");
-        public static string deviceModel => "host";
     }
 
     public static class LayerMask

@@ -94,14 +94,6 @@ namespace UnityEngine
             set => rotation = Quaternion.Euler(value);
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => _localRotation.eulerAngles;
-            set => _localRotation = Quaternion.Euler(value);
-        }
-
-        public Vector3 up => rotation * Vector3.up;
-
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -112,8 +104,6 @@ namespace UnityEngine
         }
 
         public void Translate(Vector3 translation) => position += rotation * translation;
-
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
         public int childCount => children.Count;
 
@@ -143,13 +133,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public bool IsChildOf(Transform other)
-        {
-            for (var t = this; t != null; t = t._parent)
-                if (t == other) return true;
-            return false;
-        }
 
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
@@ -223,13 +206,6 @@ namespace UnityEngine
         }
 
         public Vector2 size => new Vector2(width, height);
-
-        public Vector2 center => new Vector2(x + width / 2, y + height / 2);
-
-        public float xMin => x;
-        public float yMin => y;
-        public float xMax => x + width;
-        public float yMax => y + height;
 
         public bool Contains(Vector2 p) => p.x >= x && p.x <= x + width && p.y >= y && p.y <= y + height;
     }
