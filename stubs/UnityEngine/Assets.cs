@@ -2,7 +2,6 @@
 // assembly (null when missing). Art cannot be had here, so a sprite, texture or prefab of a sprite is a blank
 // placeholder named after its path; LoadAll of a sprite sheet gives three such sprites.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -30,13 +29,9 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-
         public Material(string name = "Material") => this.name = name;
 
-        public void SetFloat(string property, float value) => floats[property] = value;
-
-        public float GetFloat(string property) => floats.TryGetValue(property, out var v) ? v : 0f;
+        public void SetFloat(string property, float value) { }
     }
 
     public static class Resources

@@ -28,13 +28,6 @@ namespace UnityEngine
             var c = transform.position;
             return new Vector3(c.x + (p.x - Screen.width / 2f) * unitsPerPixel, c.y + (p.y - Screen.height / 2f) * unitsPerPixel, c.z + p.z);
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            var pixelsPerUnit = Screen.height / (2 * orthographicSize);
-            var c = transform.position;
-            return new Vector3((p.x - c.x) * pixelsPerUnit + Screen.width / 2f, (p.y - c.y) * pixelsPerUnit + Screen.height / 2f, p.z - c.z);
-        }
     }
 
     public class Renderer : Component
@@ -72,7 +65,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public bool mute;
         public float volume = 1;
 
@@ -95,21 +87,15 @@ namespace UnityEngine
     }
 
     /// <summary>A web request; nothing is fetched here: it completes at once with an empty answer and the error it met.</summary>
-    public class WWW : IDisposable
+    public class WWW
     {
-        public string url { get; }
         public string text { get; } = "";
         public string error { get; } = "no network on this host";
         public bool isDone => true;
 
         public WWW(string url)
         {
-            this.url = url;
             Debug.Log("WWW " + url + ": " + error);
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

@@ -193,8 +193,6 @@ namespace UnityEngine
             return m;
         }
 
-        internal static bool Has(Component c, string name, int args = 0) => Find(c.GetType(), name, args) != null;
-
         internal static void Send(Component c, string name, params object[] args)
         {
             var m = Find(c.GetType(), name, args.Length);

@@ -29,8 +29,6 @@ namespace UnityEngine
         }
 
         internal override void OnSleep() => StopAllCoroutines();
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction
@@ -42,10 +40,6 @@ namespace UnityEngine
         internal readonly float seconds;
 
         public WaitForSeconds(float seconds) => this.seconds = seconds;
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
     }
 
     public sealed class Coroutine : YieldInstruction
