@@ -10,8 +10,7 @@ namespace UnityEngine
     {
         Force,
         Impulse,
-        VelocityChange,
-        Acceleration
+        VelocityChange
     }
 
     public static class Physics

@@ -74,12 +74,10 @@ namespace UnityEngine.SocialPlatforms
     public struct Range
     {
         public int from;
-        public int count;
 
         public Range(int fromValue, int valueCount)
         {
             from = fromValue;
-            count = valueCount;
         }
     }
 }

@@ -15,8 +15,6 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current => FindObjectOfType<EventSystem>();
 
-        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-
         public bool IsPointerOverGameObject(int pointerId)
         {
             var p = (Vector2)Input.mousePosition;
@@ -29,19 +27,5 @@ namespace UnityEngine.EventSystems
     {
         public Vector2 position;
         public Vector2 delta;
-    }
-
-    public interface IEventSystemHandler
-    {
-    }
-
-    public interface IDragHandler : IEventSystemHandler
-    {
-        void OnDrag(PointerEventData eventData);
-    }
-
-    public interface IEndDragHandler : IEventSystemHandler
-    {
-        void OnEndDrag(PointerEventData eventData);
     }
 }

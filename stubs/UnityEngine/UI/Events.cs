@@ -15,8 +15,6 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
 
-        public void RemoveAllListeners() => listeners.Clear();
-
         public void Invoke()
         {
             foreach (var l in listeners.ToArray())

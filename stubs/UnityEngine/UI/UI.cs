@@ -11,7 +11,6 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         public bool raycastTarget = true;
         [NonSerialized] Material _material;
-        [NonSerialized] float alpha = 1;
 
         public static Material defaultGraphicMaterial { get; } = new Material("Default UI Material");
 
@@ -25,26 +24,8 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform => transform as RectTransform;
 
-        /// <summary>The renderer's alpha (apart from color.a), faded over the duration on the frame clock.</summary>
-        public float canvasAlpha => alpha;
-
         public void CrossFadeAlpha(float target, float duration, bool ignoreTimeScale)
         {
-            var from = alpha;
-            var start = Time.time;
-            if (duration <= 0)
-            {
-                alpha = target;
-                return;
-            }
-            Action step = null;
-            step = () =>
-            {
-                var t = Mathf.Clamp01((Time.time - start) / duration);
-                alpha = Mathf.Lerp(from, target, t);
-                if (t >= 1 || destroyed) Engine.update -= step;
-            };
-            Engine.update += step;
         }
     }
 
@@ -76,7 +57,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get => _onClick;
-            set => _onClick = value;
         }
 
         /// <summary>A click as the event system sends it: only on an active, enabled, interactable button.</summary>
@@ -87,20 +67,18 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : UIBehaviour, IDragHandler, IEndDragHandler
+    public class ScrollRect : UIBehaviour
     {
         public class ScrollRectEvent : UnityEvent<Vector2>
         {
         }
 
         public RectTransform content;
-        public Vector2 normalizedPosition;
         [NonSerialized] ScrollRectEvent _onValueChanged = new ScrollRectEvent();
 
         public ScrollRectEvent onValueChanged
         {
             get => _onValueChanged;
-            set => _onValueChanged = value;
         }
 
         /// <summary>Moves the content by the drag's delta (only vertically) and reports the new position.</summary>
