@@ -18,7 +18,6 @@ namespace DG.Tweening
 
     public enum LogBehaviour
     {
-        Default,
         Verbose,
         ErrorsOnly
     }

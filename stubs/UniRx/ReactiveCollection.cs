@@ -22,12 +22,5 @@ namespace UniRx
             base.RemoveItem(index);
             countChanged?.OnNext(Count);
         }
-
-        protected override void ClearItems()
-        {
-            var before = Count;
-            base.ClearItems();
-            if (before > 0) countChanged?.OnNext(Count);
-        }
     }
 }

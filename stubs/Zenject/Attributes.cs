@@ -19,8 +19,6 @@ namespace Zenject
     {
         public override bool Optional => true;
 
-        public InjectOptionalAttribute() { }
-
         public InjectOptionalAttribute(string id) : base(id) { }
     }
 

@@ -1,5 +1,5 @@
-// Stand-in for ZergRush: observable collections (a list that reports inserts, removals, replacements and
-// resets to its listeners, after the change is made).
+// Stand-in for ZergRush: observable collections (a list that reports inserts and removals to its listeners,
+// after the change is made).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,14 +25,10 @@ namespace ZergRush
     public class RemoveEvent<T>
     {
         public int Index;
-        public T Value;
     }
 
     public class ReplaceEvent<T>
     {
-        public int Index;
-        public T OldValue;
-        public T NewValue;
     }
 
     /// <summary>
@@ -83,12 +79,6 @@ namespace ZergRush
         public T this[int index]
         {
             get => items[index];
-            set
-            {
-                var old = items[index];
-                items[index] = value;
-                replaced.Send(new ReplaceEvent<T> { Index = index, OldValue = old, NewValue = value });
-            }
         }
 
         public void Add(T item) => Insert(items.Count, item);
@@ -101,23 +91,8 @@ namespace ZergRush
 
         public void RemoveAt(int index)
         {
-            var item = items[index];
             items.RemoveAt(index);
-            removed.Send(new RemoveEvent<T> { Index = index, Value = item });
-        }
-
-        public bool Remove(T item)
-        {
-            var index = items.IndexOf(item);
-            if (index < 0) return false;
-            RemoveAt(index);
-            return true;
-        }
-
-        public void Clear()
-        {
-            items.Clear();
-            reset.Send(null);
+            removed.Send(new RemoveEvent<T> { Index = index });
         }
 
         public CollectionEventStream<AddEvent<T>> ObserveAdd() => added;
