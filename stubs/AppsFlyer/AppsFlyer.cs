@@ -8,18 +8,13 @@ public static class AppsFlyer
     /// <summary>Every tracked event in order: rich events by name with a copy of their values; the launch as "launch".</summary>
     public static readonly List<(string name, Dictionary<string, string> values)> events = new List<(string, Dictionary<string, string>)>();
 
-    public static string devKey { get; private set; }
-    public static string appId { get; private set; }
-
     public static void setAppsFlyerKey(string key)
     {
-        devKey = key;
         Debug.Log("AppsFlyer: dev key " + key);
     }
 
     public static void setAppID(string id)
     {
-        appId = id;
         Debug.Log("AppsFlyer: app id " + id);
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the project's Facebook plugin (FbController: Facebook sign-in and sharing). There is no
-// Facebook here: the player is not signed in (Connected false) until a test's own SignIn() call, and each
-// share is recorded in Shares and logged instead of opening the share dialog.
+// Facebook here: the player is not signed in (Connected false), and each share is recorded in Shares and
+// logged instead of opening the share dialog.
 using System;
 using System.Collections.Generic;
 using UniRx;
@@ -12,13 +12,6 @@ public class FbController
 
     /// <summary>Achievement shares in order.</summary>
     public readonly List<(string title, string name, string description, Uri image)> Shares = new List<(string, string, string, Uri)>();
-
-    /// <summary>Test API: the player signs in to Facebook.</summary>
-    public void SignIn()
-    {
-        Debug.Log("Facebook: signed in");
-        Connected.Value = true;
-    }
 
     public void AchivShareFB(string title, string name, string description, Uri image)
     {

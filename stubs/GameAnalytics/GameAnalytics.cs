@@ -11,10 +11,8 @@ namespace GameAnalyticsSDK
     {
         public enum GAProgressionStatus
         {
-            Undefined = 0,
             GAProgressionStatusStart = 1,
-            GAProgressionStatusComplete = 2,
-            GAProgressionStatusFail = 3
+            GAProgressionStatusComplete = 2
         }
     }
 
@@ -22,7 +20,6 @@ namespace GameAnalyticsSDK
     {
         public enum GAResourceFlowType
         {
-            Undefined = 0,
             GAResourceFlowTypeSource = 1,
             GAResourceFlowTypeSink = 2
         }

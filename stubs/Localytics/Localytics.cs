@@ -16,8 +16,7 @@ namespace LocalyticsUnity
 
         public enum ProfileScope
         {
-            Application,
-            Organization
+            Application
         }
 
 #pragma warning disable CS0067 // the session events are never raised (see the top of the file)
@@ -37,13 +36,10 @@ namespace LocalyticsUnity
         /// <summary>Profile attributes by name: a long, a string, or a set of strings (HashSet).</summary>
         public static readonly Dictionary<string, object> profileAttributes = new Dictionary<string, object>();
 
-        /// <summary>Number of sessions opened.</summary>
-        public static int sessionsOpened { get; private set; }
-
         static bool analyticsEvents;
 
         /// <summary>Null until the app sets a customer id (this game never does).</summary>
-        public static string CustomerId { get; private set; }
+        public static string CustomerId { get; }
 
         public static bool PushDisabled { get; set; }
         public static bool TestModeEnabled { get; set; }
@@ -60,7 +56,6 @@ namespace LocalyticsUnity
 
         public static void OpenSession()
         {
-            sessionsOpened++;
             Debug.Log("Localytics: session opened");
         }
 

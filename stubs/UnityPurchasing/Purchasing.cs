@@ -5,7 +5,6 @@
 // InitiatePurchase answers on the next engine frame: OnPurchaseFailed(PaymentDeclined) unless a test set
 // UnityPurchasing.payWith = true, in which case ProcessPurchase gets the product with a new receipt.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -14,34 +13,22 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
         ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public interface IPurchasingModule
@@ -56,7 +43,7 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>Store-specific ids of a product: store name → id in that store.</summary>
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
+    public class IDs
     {
         readonly Dictionary<string, string> ids = new Dictionary<string, string>();
 
@@ -67,21 +54,17 @@ namespace UnityEngine.Purchasing
         }
 
         internal string For(string store) => store != null && ids.TryGetValue(store, out var id) ? id : null;
-
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() => ids.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class ConfigurationBuilder
     {
-        internal readonly List<(string id, ProductType type, IDs ids)> products = new List<(string, ProductType, IDs)>();
+        internal readonly List<(string id, IDs ids)> products = new List<(string, IDs)>();
 
         public static ConfigurationBuilder Instance(IPurchasingModule module) => new ConfigurationBuilder();
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            products.Add((id, type, storeIDs));
+            products.Add((id, storeIDs));
             return this;
         }
     }
@@ -90,13 +73,11 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; }
         public string storeSpecificId { get; }
-        public ProductType type { get; }
 
-        internal ProductDefinition(string id, string storeSpecificId, ProductType type)
+        internal ProductDefinition(string id, string storeSpecificId)
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
     }
 
@@ -162,7 +143,6 @@ namespace UnityEngine.Purchasing
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product i, PurchaseFailureReason p);
     }
@@ -194,7 +174,7 @@ namespace UnityEngine.Purchasing
             {
                 var storeId = p.ids?.For(store) ?? p.id;
                 var listed = catalogue.TryGetValue(storeId, out var entry) || catalogue.TryGetValue(p.id, out entry);
-                return new Product(new ProductDefinition(p.id, storeId, p.type),
+                return new Product(new ProductDefinition(p.id, storeId),
                     listed ? new ProductMetadata(entry.price, entry.currency) : new ProductMetadata(0m, ""), listed);
             }).ToArray();
             var controller = new StoreController(listener, new ProductCollection(products));
