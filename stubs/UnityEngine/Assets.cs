@@ -31,6 +31,7 @@ namespace UnityEngine
     {
         public Material(string name = "Material") => this.name = name;
 
+        /// <summary>A shader's parameter: nothing is drawn here (no renderer), so it has no effect.</summary>
         public void SetFloat(string property, float value) { }
     }
 

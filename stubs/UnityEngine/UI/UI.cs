@@ -24,6 +24,7 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform => transform as RectTransform;
 
+        /// <summary>Fades the drawn alpha: nothing is drawn here (no renderer), so it has no effect.</summary>
         public void CrossFadeAlpha(float target, float duration, bool ignoreTimeScale)
         {
         }
