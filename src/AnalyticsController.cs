@@ -252,12 +252,12 @@ public class AnalyticsController : MonoBehaviour
             dict.Add("Stage", "Loading game");
             dict.Add("Time", Time.realtimeSinceStartup.ToString("0.00"));
 
-            if (fbConnector.Connected.Value && GlobalStat.FbProfile.Id != null && !dict.ContainsKey("Social ID"))
+            if (fbConnector.Connected.Value && GlobalStat.FbProfile != null && GlobalStat.FbProfile.Id != null && !dict.ContainsKey("Social ID"))
             {
                 dict.Add("Social ID", GlobalStat.FbProfile.Id);
             }
 
-            if (VkConnector.Connected.Value && GlobalStat.vkProfile.vkId != null && !dict.ContainsKey("Social ID"))
+            if (VkConnector.Connected.Value && GlobalStat.vkProfile != null && GlobalStat.vkProfile.vkId != null && !dict.ContainsKey("Social ID"))
             {
                 dict.Add("Social ID", GlobalStat.vkProfile.vkId);
             }
@@ -594,11 +594,11 @@ public class AnalyticsController : MonoBehaviour
             { "Shown count", wasShown.ToString() }
         };
 
-        if (GlobalStat.vkProfile != null)
+        if (GlobalStat.vkProfile != null || GlobalStat.FbProfile != null)
         {
 
 
-            if (!dict.ContainsKey("Social ID"))
+            if (GlobalStat.vkProfile != null && !dict.ContainsKey("Social ID"))
             {
                 dict.Add("Social ID", GlobalStat.vkProfile.vkId);
             }
@@ -867,12 +867,12 @@ public class AnalyticsController : MonoBehaviour
         dict.Add("Status", status.ToString());
         dict.Add("Loading", status == AdvertState.Failed ? "Failed" : "Loaded");
 
-        if (fbConnector.Connected.Value && GlobalStat.FbProfile.Id != null && !dict.ContainsKey("Social ID"))
+        if (fbConnector.Connected.Value && GlobalStat.FbProfile != null && GlobalStat.FbProfile.Id != null && !dict.ContainsKey("Social ID"))
         {
             dict.Add("Social ID", GlobalStat.FbProfile.Id);
         }
 
-        if (VkConnector.Connected.Value && GlobalStat.vkProfile.vkId != null && !dict.ContainsKey("Social ID"))
+        if (VkConnector.Connected.Value && GlobalStat.vkProfile != null && GlobalStat.vkProfile.vkId != null && !dict.ContainsKey("Social ID"))
         {
             dict.Add("Social ID", GlobalStat.vkProfile.vkId);
         }
@@ -1361,16 +1361,17 @@ public class AnalyticsController : MonoBehaviour
             WWW request = new WWW(MakeCurrenciesRequest(currency));
             yield return request;
             if (loggingEnabled) Debug.Log("currency response: " + request.text);
-            if (request.isDone)
+            // A failed request, or a reply with no rate for the currency, leaves the revenue unconverted.
+            var usdFromCurr = string.IsNullOrEmpty(request.error) ? SimpleJSON.JSON.Parse(request.text)["quotes"]["USD" + currency].AsFloat : 0f;
+            if (usdFromCurr > 0)
             {
-                var json = SimpleJSON.JSON.Parse(request.text);
-                var usdFromCurr = json["quotes"]["USD" + currency].AsFloat;
                 usdRevenue = (1.0f / usdFromCurr) * usdRevenue;
             }
             else
             {
                 Debug.LogError("currency convertion failed");
             }
+            request.Dispose();
         }
         callback(usdRevenue);
     }
@@ -1393,12 +1394,12 @@ public class AnalyticsController : MonoBehaviour
         param.Add("Currency = ", Cur);
 
 
-        if (fbConnector.Connected.Value && GlobalStat.FbProfile.Id != null && !param.ContainsKey("Social ID"))
+        if (fbConnector.Connected.Value && GlobalStat.FbProfile != null && GlobalStat.FbProfile.Id != null && !param.ContainsKey("Social ID"))
         {
             param.Add("Social ID", GlobalStat.FbProfile.Id);
         }
 
-        if (VkConnector.Connected.Value && GlobalStat.vkProfile.vkId != null && !param.ContainsKey("Social ID"))
+        if (VkConnector.Connected.Value && GlobalStat.vkProfile != null && GlobalStat.vkProfile.vkId != null && !param.ContainsKey("Social ID"))
         {
             param.Add("Social ID", GlobalStat.vkProfile.vkId);
         }
@@ -1455,7 +1456,7 @@ public class AnalyticsController : MonoBehaviour
         param.Add("Currency", curCristal);
         param.Add("Detail", Detail);
         param.Add("Hacked", jailbroken);
-        if (fbConnector.Connected.Value && GlobalStat.FbProfile.Id != null && !param.ContainsKey("Social ID"))
+        if (fbConnector.Connected.Value && GlobalStat.FbProfile != null && GlobalStat.FbProfile.Id != null && !param.ContainsKey("Social ID"))
         {
             param.Add("Social ID", GlobalStat.FbProfile.Id);
         }

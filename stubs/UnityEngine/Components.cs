@@ -87,7 +87,7 @@ namespace UnityEngine
     }
 
     /// <summary>A web request; nothing is fetched here: it completes at once with an empty answer and the error it met.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public string text { get; } = "";
         public string error { get; } = "no network on this host";
@@ -96,6 +96,11 @@ namespace UnityEngine
         public WWW(string url)
         {
             Debug.Log("WWW " + url + ": " + error);
+        }
+
+        /// <summary>Unity frees the request's native buffers here; this one never opened any.</summary>
+        public void Dispose()
+        {
         }
     }
 }

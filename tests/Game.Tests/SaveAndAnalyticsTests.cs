@@ -27,6 +27,8 @@ namespace Game.Tests
         public void AFirstRunReportsInstallSessionLoadingAndTutorialSteps()
         {
             using var t = new TestGame();
+            // Signed in to Facebook before analytics starts, with the profile not loaded yet.
+            t.Game.Container.Resolve<FbController>().Connected.Value = true;
             t.Player.Wait(2.5f);
             t.Player.Tap();
             for (int i = 0; i < 50; i++)
@@ -127,6 +129,25 @@ namespace Game.Tests
             Assert.Equal(("2-3", "1"), (Localytics.customDimensions[7], Localytics.customDimensions[6]));
             Assert.Contains(GameAnalytics.events, e => e.category == "business" && e.id == "USD:shop:Double your cash:cash" && e.value == 209);
             Assert.False(t.Logged("WWW "));
+        }
+
+        [Fact]
+        public void RevenueWhoseRateCannotBeFetchedIsBookedUnconvertedAndSentWithoutAProfile()
+        {
+            using var t = TestGame.AfterTutorial();
+            t.Game.Container.Resolve<FbController>().Connected.Value = true;
+            var currency = Purchaser.ReactiveCurrency.value;
+            Purchaser.ReactiveCurrency.value = "RUB";
+            try
+            {
+                Purchaser.instance.ApplyPurchase("DOUBLE_MONEY", "Root: No");
+                t.Player.Frames(2);
+            }
+            finally { Purchaser.ReactiveCurrency.value = currency; }
+
+            Assert.True(t.Logged("WWW ") && t.Logged("currency convertion failed"));
+            Assert.Equal(209L, Localytics.events.Single(e => e.name == "Revenue").customerValueIncrease);
+            Assert.Equal(2.99 * 0.7, t.Stat.totalRealRevenueGain, 4);
         }
 
         [Fact]
