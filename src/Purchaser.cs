@@ -13,8 +13,8 @@ using Zenject;
 public class Purchaser : MonoBehaviour, IStoreListener
 {
 	/// <summary>
-	/// The controller and extensions are static, so they outlive this component; a later instance
-	/// finds them set and skips initialization in Start.
+	/// The controller and extensions are static; OnDestroy clears them, because the store answers
+	/// the listener it was initialized with, so a later instance initializes it again in Start.
 	/// </summary>
 	private static IStoreController m_StoreController;
 	private static IExtensionProvider m_StoreExtensionProvider;
@@ -80,6 +80,12 @@ public class Purchaser : MonoBehaviour, IStoreListener
 			InitializePurchasing();
 		}
 		FxEnable.Subscribe(activ => { });
+	}
+
+	private void OnDestroy()
+	{
+		m_StoreController = null;
+		m_StoreExtensionProvider = null;
 	}
 
 	public void InitializePurchasing()

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -9,10 +8,8 @@ namespace Game.Tests
 {
     public class DonateTests
     {
-        // Purchaser keeps the store controller in a static: drop the last game's so this one initializes its own.
         static TestGame Start(Action<GlobalStat> setup)
         {
-            typeof(Purchaser).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             var t = TestGame.AfterTutorial(setup);
             t.Player.Frames(10);
             return t;
@@ -90,7 +87,10 @@ namespace Game.Tests
         [Fact]
         public void ValidatorRefusesSoAPaidPurchaseGrantsNothing()
         {
+            // The store of an earlier scene answered that scene's purchaser; this one's initializes it again.
+            using (var earlier = Start(null)) { }
             using var t = Start(null);
+            Assert.True(t.Logged("OnInitialized: PASS"));
             var hard = t.Stat.hardMoney.value;
             t.Player.Click("toilet");
             UnityPurchasing.payWith = true;
