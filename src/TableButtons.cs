@@ -153,7 +153,7 @@ public class TableButtons : MonoBehaviour, ITableViewDataSource
 				}, () =>
 				{
 					VkLogin();
-					// These two windows open and close by activation (their Closes switches them off).
+					// This window opens and closes by activation (its Closes switches it off).
 					WindowManager.GetWindow<JoinGroupWindows>().gameObject.SetActive(true);
 				}));
 			list.Add(SettingsRow("settings_vk_post", cell =>
@@ -162,7 +162,7 @@ public class TableButtons : MonoBehaviour, ITableViewDataSource
 				}, () =>
 				{
 					VkLogin();
-					WindowManager.GetWindow<WallPostWindow>().gameObject.SetActive(true);
+					WindowManager.ShowWindow(WindowManager.GetWindow<WallPostWindow>());
 				}));
 			list.Add(SettingsRow("settings_vk_invite", cell =>
 				{

@@ -132,6 +132,7 @@ public abstract class VkConnectorBase : IVkConnector
 				string response = tuple.Item2;
 				bool success = !response.Contains("error") && !response.Contains("timeout");
 				Connected.Value = success;
+				if (success) GlobalStat.SocialId = "vk";
 				UnityEngine.Debug.Log("vk connection status: " + success);
 			});
 	}
@@ -167,6 +168,12 @@ public abstract class VkConnectorBase : IVkConnector
 			{
 				var reply1 = tuples[0].Item2;
 				var reply2 = tuples[1].Item2;
+				// As with the profile, a failed request is logged and withFriends is not called.
+				if (reply1.Contains("timeout") || reply1.Contains("error") || reply2.Contains("timeout") || reply2.Contains("error"))
+				{
+					Debug.LogError(reply1 + " " + reply2);
+					return;
+				}
 				var deserialized = Json.Deserialize(reply1) as Dictionary<string, object>;
 				var response = deserialized["response"] as Dictionary<string, object>;
 				var items = response["items"] as List<object>;
@@ -263,10 +270,10 @@ public abstract class VkConnectorBase : IVkConnector
 
 		try
 		{
-			// Only the last dot-separated part is taken: "12.5.1990" gives 1990, so age is current
-			// year minus 1990. With the year hidden, "12.5" gives 5, which parses and produces a
-			// wrong age; a missing bdate throws and leaves age unset.
-			string year = userInfo["bdate"].ToString().Split('.').Last();
+			// The year is the third dot-separated part: "12.5.1990" gives 1990, so age is current
+			// year minus 1990. With the year hidden ("12.5") or no bdate, this throws and leaves age
+			// unset.
+			string year = userInfo["bdate"].ToString().Split('.')[2];
 			res.age = DateTime.Now.Year - Int32.Parse(year);
 		} catch {}
 		return res;

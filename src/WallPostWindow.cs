@@ -35,6 +35,7 @@ public class WallPostWindow : WindowBase
     [PostInject]
     protected override void PostInject()
     {
+        base.PostInject();
     }
     
     public void Awake()
@@ -74,7 +75,6 @@ public class WallPostWindow : WindowBase
     public void Closes()
     {
         Debug.Log("Closed");
-        // Closing only deactivates this object.
-        gameObject.SetActive(false);
+        Close();
     }
 }

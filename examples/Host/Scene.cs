@@ -362,9 +362,8 @@ namespace Host
             wall.postButton = Button<Button>("post", wall.transform, 0, -250);
             wall.closeButton = Button<Button>("close_post", wall.transform, 240, 300, 60, 60);
 
-            // These two never run WindowBase's PostInject (their overrides skip it), so the scene holds them off.
+            // This one never runs WindowBase's PostInject (its override skips it), so the scene holds it off.
             join.gameObject.SetActive(false);
-            wall.gameObject.SetActive(false);
             manager.windows.AddRange(new WindowBase[] { rate, video, safe, achievement, goodJob, invite, more, speedUp, join, wall });
 
             // Messages, the purchase effect and the two UI hiders.

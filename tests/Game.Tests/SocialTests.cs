@@ -77,11 +77,18 @@ namespace Game.Tests
             Assert.Equal(money + join / 2 + join, t.Stat.money);
             Assert.Contains(string.Format(LocalizationManager.GetString("vk_join_reward_template"), join), t.Player.Screen());
 
+            // The wall post window is shown over the table and closed by its button or by posting.
+            var wall = t.Game.WindowManager.GetWindow<WallPostWindow>();
+            t.Player.Click("settings_vk_post/button");
+            Assert.True(wall.isShown);
+            t.Player.Click("close_post");
+            Assert.False(wall.isShown);
             t.Player.Click("settings_vk_post/button");
             t.Player.Click("post");
             Assert.Equal(2, Java("PostAchievement").Length);
             t.Player.Wait(1.1f);
             Assert.Equal(money + join / 2 + join + join / 2, t.Stat.money);
+            Assert.False(wall.isShown || wall.gameObject.activeSelf);
         }
 
         [Fact]
@@ -163,6 +170,7 @@ namespace Game.Tests
             var sparse = Ask("{\"response\":[{\"id\":7,\"first_name\":\"Anna\",\"sex\":1}]}");
             Assert.Equal(("7", "", "", VKProfileInfo.Gender.Female, 0), (sparse.vkId, sparse.lastName, sparse.country, sparse.gender, sparse.age));
             Assert.Equal(VKProfileInfo.Gender.Unknown, Ask("{\"response\":[{\"id\":8,\"sex\":0}]}").gender);
+            Assert.Equal(0, Ask("{\"response\":[{\"id\":9,\"bdate\":\"12.5\"}]}").age);
         }
 
         [Fact]
@@ -227,6 +235,12 @@ namespace Game.Tests
                 t.Player.Click("friend(Clone)");
                 Native(t, "invite_friend~" + reply);
             }
+
+            // A failed friends request opens no list.
+            t.Player.Click("settings_vk_invite/button");
+            Native(t, "friends~{\"error\":{\"error_code\":6,\"error_msg\":\"Too many requests per second\"}}");
+            Native(t, "friends_app~{\"response\":[102]}");
+            Assert.False(t.Game.WindowManager.GetWindow<InviteFriendsWindow>().isShown);
 
             Assert.Equal(new[] { "Anna Ivanova", "Vera Sokolova" }, List());
             Invite("{\"response\":{\"success\":1}}");
