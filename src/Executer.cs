@@ -26,7 +26,8 @@ public class Executer : IDisposable, IProcessExecuter
         {
             get
             {
-                return coro.finished;
+                // Stop drops the process, which counts as finished.
+                return coro == null || coro.finished;
             }
         }
     }
@@ -78,10 +79,12 @@ public class Executer : IDisposable, IProcessExecuter
         while (true)
         {  
             IProcess current = node.Value;
-            current.Tick(dt);
-
-            // Next is read before the current node may be removed, so the walk can continue.
+            // Next is read before the current node may be removed, even by its own Tick, so the walk
+            // can continue; while the node stays listed it is read again, to see processes added meanwhile.
             LinkedListNode<IProcess> next = node.Next;
+            current.Tick(dt);
+            if (node.List == bearutines)
+                next = node.Next;
 
             if (current.finished)
             {

@@ -51,9 +51,7 @@ public class SafeBar : MonoBehaviour
         float num1 = 17f * this.currentRatio;
         int num2 = (int) num1;
         SetFillersQuantity(num2 + 1);
-        // On a whole value the last filler's colour is left as it is.
-        if (num2 >= num1)
-            return;
+        // On a whole value the last filler is fully transparent.
         fillers[this.fillers.Count - 1].GetComponent<SpriteRenderer>().color = Color.Lerp(new Color(1f, 1f, 1f, 0.0f), Color.white, num1 - (float) num2);
     }
 }

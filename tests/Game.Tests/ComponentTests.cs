@@ -100,6 +100,15 @@ namespace Game.Tests
             Assert.True(script.finished && executer.empty);
         }
 
+        /// <summary>A process that ends itself, through its executer, on its first tick.</summary>
+        class SelfEnding : IProcess
+        {
+            public Executer executer;
+            public bool finished { get; private set; }
+            public void Tick(float dt) => executer.Terminate(this);
+            public void Dispose() => finished = true;
+        }
+
         [Fact]
         public void ExecuterTicksInOrderAndDisposesWhatEnds()
         {
@@ -117,6 +126,7 @@ namespace Game.Tests
                 }
                 finally { log.Add(name + " disposed"); }
             }
+            executer.Execute(new SelfEnding { executer = executer });
             executer.Execute(Steps("a", 1), null, () => log.Add("first action"));
             var stopped = executer.Execute(Steps("stopped", 5), null);
             executer.Execute(new Pulse(10, 1, 1, 1, v => log.Add("pulse " + v)));
@@ -124,6 +134,7 @@ namespace Game.Tests
             executer.Tick(0.1f);
             executer.Tick(0.1f);
             stopped.Stop();
+            Assert.True(stopped.finished);
             executer.Tick(0.1f);
             executer.Dispose();
             executer.Dispose();
@@ -199,6 +210,8 @@ namespace Game.Tests
             bar.fillerSample = Engine.Prefab("filler", typeof(SpriteRenderer));
             bar.SetRatio(0.5f);
             Assert.Equal((9, 0.5f), (bar.transform.childCount, bar.transform.GetChild(8).GetComponent<SpriteRenderer>().color.a));
+            bar.SetRatio(0);
+            Assert.Equal(0, bar.transform.GetChild(0).GetComponent<SpriteRenderer>().color.a);
 
             var cube = new GameObject("cube").transform;
             new GameObject("sequences", typeof(Sequences)).GetComponent<Sequences>().target = cube;
