@@ -208,7 +208,8 @@ public class GlobalStat
 
     /// <summary>
     /// Reads are scaled by 1.3^cell, but writes store the given value as it is. Example: raw 10
-    /// with cell 1 reads as 13.
+    /// with cell 1 reads as 13. Upgrades add to the raw field, as adding through the property
+    /// would scale the old value once more.
     /// </summary>
     public double bucketIncome
     {
@@ -1231,18 +1232,18 @@ public class GlobalStat
         switch (param[0])
         {
         case "bill":
-            billUpgradesLevels[num]--;
+            BillUpgradesLevels[num].value--;
             GameController.UpdateHolder();
             GameController.UpdateBill();
             break;
         case "passive":
             _passiveIncome -= GetUpgradeAmount(num, UpgradeType.Passive);
-            passiveUpgradesLevels[num]--;
+            PassiveUpgradeLevels[num].value--;
             break;
         case "safe":
             if (UpgradesData.safeUpgrades[num].isCapacity)
             {
-                bucketSize -= GetUpgradeAmount(num, UpgradeType.Safe);
+                _bucketSize -= GetUpgradeAmount(num, UpgradeType.Safe);
                 // Keeps the stored amount within the reduced capacity.
                 if (currentBucket > bucketSize)
                 {
@@ -1251,9 +1252,9 @@ public class GlobalStat
             }
             else
             {
-                bucketIncome -= GetUpgradeAmount(num, UpgradeType.Safe);
+                _bucketIncome -= GetUpgradeAmount(num, UpgradeType.Safe);
             }
-            safeUpgradesLevels[num]--;
+            SafeUpgradesLevels[num].value--;
             break;
         }
         lastBoughtUpgrade = string.Empty;
@@ -1389,11 +1390,11 @@ public class GlobalStat
 
                     if (UpgradesData.safeUpgrades[number].isCapacity)
                     {
-                        bucketSize += GetUpgradeAmount(number, UpgradeType.Safe);
+                        _bucketSize += GetUpgradeAmount(number, UpgradeType.Safe);
                     }
                     else
                     {
-                        bucketIncome += GetUpgradeAmount(number, UpgradeType.Safe);
+                        _bucketIncome += GetUpgradeAmount(number, UpgradeType.Safe);
                     }
 
                     // Меняем уровень
@@ -1510,8 +1511,8 @@ public class GlobalStat
         }
 
         // Any zero level makes the product 0 and the result false. A null array leaves it at 1,
-        // which returns true.
-        var a = 1;
+        // which returns true. The product is a double, so many levels can't overflow it to 0.
+        double a = 1;
         if (levels != null)
             foreach (int l in levels)
                 a *= l;

@@ -162,6 +162,6 @@ public class Message : MonoBehaviour
                 break;
         }
         var sp = IconsProvider.Get(prefix);
-        Show(Utils.FormatString(LocalizationManager.GetString("message_bought") + " " + upgradeText, 20));
+        Show(Utils.FormatString(LocalizationManager.GetString("message_bought") + " " + upgradeText, 20), sp);
     }
 }

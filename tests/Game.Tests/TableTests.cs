@@ -26,7 +26,16 @@ namespace Game.Tests
             Assert.Equal(80, t.Stat.money_dec_total);
             var cell = UnityEngine.Object.FindObjectsOfType<UpgradeCell>().Single(c => c.name == "passiveUpgradeIcon0");
             Assert.Equal("$" + t.Stat.GetUpgradePrice(0, Type.Passive).GetNumberRepresentation(), cell.Price.text);
-            Assert.StartsWith(LocalizationManager.GetString("message_bought"), t.Game.Installer.Message.IconText.text);
+            var message = t.Game.Installer.Message;
+            Assert.StartsWith(LocalizationManager.GetString("message_bought"), message.IconText.text);
+            Assert.True(message.Icon.enabled);
+            Assert.Equal("passiveUpgradeIcon0", message.Icon.sprite.name);
+
+            // Taking the purchase back takes its level back, so the next purchase is level 1 again.
+            t.Stat.DismissLastUpgrade();
+            Assert.Equal(0, t.Stat.GetUpgradeLevel(0, Type.Passive));
+            t.Player.Click("passiveUpgradeIcon0/button");
+            Assert.Equal(1, t.Stat.GetUpgradeLevel(0, Type.Passive));
 
             t.Player.Click("closeMenu");
             Assert.False(t.Game.GuiController.ShowTable.Value);
@@ -66,6 +75,14 @@ namespace Game.Tests
             Assert.Equal(0, t.Stat.money);
             Assert.True(t.Game.TutorialPlayer.Playing.Value);
             Assert.Equal(0, PersistentData.Load<GlobalStat>("data", false).tutor_played);
+        }
+
+        [Fact]
+        public void EverySlotBoughtCountsAsAllBoughtWhateverTheLevels()
+        {
+            using var t = TestGame.AfterTutorial(s => { Array.Fill(s.passiveUpgradesLevels, 4); Array.Fill(s.safeUpgradesLevels, 4); s.safeUpgradesLevels[23] = 0; });
+            Assert.True(t.Stat.AllBuyed(Type.Passive));
+            Assert.False(t.Stat.AllBuyed(Type.Safe));
         }
 
         // Bill: x1, x2, then x4 at any higher level; passive and safe: x1.4 per level.
