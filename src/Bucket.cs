@@ -22,9 +22,9 @@ public class Bucket : MonoBehaviour
     public void PostInject()
     {
         // sizeDelta is a struct copy; only the y value changes, and it is written back every
-        // frame.
+        // frame until the bucket is destroyed.
         var rt = Content.rectTransform.sizeDelta;
-        Observable.EveryUpdate().Subscribe(l =>
+        Observable.EveryUpdate().TakeUntilDestroy(this).Subscribe(l =>
         {
             // Elapsed time in hours, assuming Utils.GetCurrentTime returns seconds; e.g. 5400 s
             // gives 1.5.

@@ -16,14 +16,11 @@ public class MoneyDisplay : MonoBehaviour
 
     private void Awake()
     {
-        // For each passive income value, every later calculatedIncome value is added to it. For
-        // example, 5 passive plus 12 calculated shows 17 per second.
-        var stream = PasInc.SelectMany((doubleass) =>
-        {
-            return GameController.calculatedIncome;
-        },
+        // The latest passive income plus the latest calculatedIncome, until this display is
+        // destroyed. For example, 5 passive plus 12 calculated shows 17 per second.
+        var stream = PasInc.CombineLatest(GameController.calculatedIncome,
             (doubleass, temp) => doubleass + temp);
-        stream.Subscribe(val =>
+        stream.TakeUntilDestroy(this).Subscribe(val =>
         {
             MoneyIncome.text = (OligarchParameters.MoneySymbol + Utils.GetNumberRepresentation(val) + " / " +
                                 LocalizationManager.GetString("sec").ToUpper());

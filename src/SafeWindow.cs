@@ -59,7 +59,7 @@ public class SafeWindow : WindowBase
                 WindowManager.instance.CloseTopmost();
             });
         // Polls the stored amount each frame and redraws only when it changes.
-        GlobalStat.ObserveEveryValueChanged(globalStat => globalStat.currentBucket)
+        GlobalStat.ObserveEveryValueChanged(globalStat => globalStat.currentBucket).TakeUntilDisable(this)
             .Subscribe(_ =>
             {
                 IncomeText.text = OligarchParameters.MoneySymbol + Utils.GetNumberRepresentation(GlobalStat.bucketIncome) + " / " + LocalizationManager.GetString("hour");

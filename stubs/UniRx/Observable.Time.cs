@@ -1,6 +1,6 @@
 // Stand-in for UniRx's frame- and time-based streams, run on the engine stand-in's frame clock (the Engine.update
 // hook of each frame and scaled game time), never on threads: EveryUpdate, Timer, Interval, TimerFrame,
-// ObserveEveryValueChanged; also TakeUntilDisable and UnityEvent.AsObservable.
+// ObserveEveryValueChanged; also TakeUntilDisable, TakeUntilDestroy and UnityEvent.AsObservable.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -103,10 +103,20 @@ namespace UniRx
 
         /// <summary>The source's items until the component gets OnDisable (disabled, its object deactivated or
         /// destroyed), then the end.</summary>
-        public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, Component component) =>
+        public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, Component component)
+        {
+            var behaviour = (Behaviour)component;
+            return TakeUntil(source, stop => behaviour.disabled += stop, stop => behaviour.disabled -= stop);
+        }
+
+        /// <summary>The source's items until the component is destroyed, then the end.</summary>
+        public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, Component component) =>
+            TakeUntil(source, stop => component.destroying += stop, stop => component.destroying -= stop);
+
+        /// <summary>The source's items until the engine event that <paramref name="listen"/> hooks is raised, then the end.</summary>
+        static IObservable<T> TakeUntil<T>(IObservable<T> source, Action<Action> listen, Action<Action> stopListening) =>
             Create<T>(o =>
             {
-                var behaviour = (Behaviour)component;
                 var subscription = new CompositeDisposable();
                 Action stop = null;
                 stop = () =>
@@ -114,8 +124,8 @@ namespace UniRx
                     subscription.Dispose();
                     o.OnCompleted();
                 };
-                behaviour.disabled += stop;
-                subscription.Add(new ActionDisposable(() => behaviour.disabled -= stop));
+                listen(stop);
+                subscription.Add(new ActionDisposable(() => stopListening(stop)));
                 subscription.Add(source.Subscribe(new AnonymousObserver<T>(o.OnNext, e =>
                 {
                     subscription.Dispose();

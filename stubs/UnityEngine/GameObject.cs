@@ -218,9 +218,13 @@ namespace UnityEngine
         {
             if (destroyed) return;
             if (awoken) Message.Send(this, "OnDestroy");
+            destroying?.Invoke();
             destroyed = true;
             gameObject.Remove(this);
         }
+
+        /// <summary>Raised as the component is destroyed, after OnDestroy (UniRx's TakeUntilDestroy listens here).</summary>
+        internal event Action destroying;
     }
 
     public class Behaviour : Component

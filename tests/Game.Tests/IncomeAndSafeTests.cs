@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using UniRx;
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +52,29 @@ namespace Game.Tests
             Assert.InRange(t.Stat.money, 9.4, 10.01);
             Assert.True(lastY.Count >= 4, "drops spawned: " + lastY.Count);
             Assert.Contains("TopPanel/MoneyIncome: $1 / SEC", t.Player.Screen());
+        }
+
+        [Fact]
+        public void IncomeDisplayFollowsEachChangeWithOneSubscriptionUntilDestroyed()
+        {
+            using var t = WithPassive();
+            var income = t.Controller.calculatedIncome;
+            var observers = (System.Collections.IList)typeof(ReactiveProperty<double>)
+                .GetField("observers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(income);
+            var before = observers.Count;
+            t.Stat.AddMoney(1000);
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(t.Stat.BuyUpgrade(0, GlobalStat.UpgradeType.Passive));
+                t.Player.Wait(0.6f);
+            }
+            Assert.Equal(before, observers.Count);
+            Assert.Contains("TopPanel/MoneyIncome: $4 / SEC", t.Player.Screen());
+
+            var display = UnityEngine.Object.FindObjectOfType<MoneyDisplay>();
+            UnityEngine.Object.Destroy(display);
+            t.Player.Wait(0.6f);
+            Assert.Equal(before - 1, observers.Count);
         }
 
         [Theory]
@@ -104,6 +129,26 @@ namespace Game.Tests
             Assert.False(safe.isShown);
             t.Player.Wait(1.1f);
             Assert.InRange(t.Stat.currentBucket, 0, 0.1);
+
+            // A destroyed gauge is no longer drawn.
+            UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<Bucket>());
+            t.Player.Frames(1);
+            var height = gauge.sizeDelta.y;
+            t.Stat.currentBucket = 36;
+            t.Player.Frames(2);
+            Assert.Equal(height, gauge.sizeDelta.y);
+        }
+
+        [Fact]
+        public void SafeUpgradesAddTheirAmountOnTopOfTheCellBoost()
+        {
+            using var t = Started(s => { s.cell = 1; s.money = 1e9; });
+            var s = t.Stat;
+            var (income, capacity) = (s.GetUpgradeAmount(0, GlobalStat.UpgradeType.Safe), s.GetUpgradeAmount(1, GlobalStat.UpgradeType.Safe));
+            foreach (var slot in new[] { 0, 0, 1, 1 })
+                Assert.True(s.BuyUpgrade(slot, GlobalStat.UpgradeType.Safe));
+            Assert.Equal(1.3f * 2 * income, s.bucketIncome, 3);
+            Assert.Equal(1.3f * (50 + 2 * capacity), s.bucketSize, 3);
         }
 
         [Fact]
@@ -157,7 +202,13 @@ namespace Game.Tests
                 Assert.False(t.Game.GuiController.ShowTable.Value);
 
                 t.Player.Wait(0.6f); // the closed window is put away after 0.5 s
+                // and is no longer redrawn until it opens again.
+                var savings = safe.SavingsText.text;
+                t.Stat.currentBucket = 7;
+                t.Player.Frames(2);
+                Assert.Equal(savings, safe.SavingsText.text);
                 t.Player.Click("bucket");
+                Assert.StartsWith("$7/", safe.SavingsText.text);
                 t.Player.Wait(0.5f);
                 t.Player.Click("safe_get_bigger");
                 Assert.False(safe.isShown);
