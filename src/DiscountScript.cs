@@ -39,8 +39,8 @@ public class DiscountScript : MonoBehaviour
         RectTransform rectTransform = this.transform.GetComponent<RectTransform>();
         // The banner shows only while a discount is active, no table is open and the tutorial is
         // not playing; any change in the three streams re-evaluates this.
-        var hasShow = IsActive.SelectMany(isActive => GuiController.ShowTable, (isActive, tableShowed) => new {isActive, tableShowed})
-                        .SelectMany(a => GlobalStat.TutorialPlayer.Playing, (a, tutorialIsActive) => a.isActive && !a.tableShowed && !tutorialIsActive);
+        var hasShow = IsActive.CombineLatest(GuiController.ShowTable, (isActive, tableShowed) => new {isActive, tableShowed})
+                        .CombineLatest(GlobalStat.TutorialPlayer.Playing, (a, tutorialIsActive) => a.isActive && !a.tableShowed && !tutorialIsActive);
         
         hasShow.DistinctUntilChanged().Subscribe(b =>
         {

@@ -54,7 +54,7 @@ public static class LocalizationManager
             case "ru":
                 return "localization/ru";
             default:
-                return "localization/eu";
+                return "localization/en";
         }
     }
 

@@ -247,6 +247,7 @@ public class TableBlock<TData, TPrefab>:IDisposable, ITableBlock where TPrefab :
 
 
     public void Dispose() {
+        collector.DisconnectAll();
         Clear();
         newTableView.RemoveBlock(this);
     }
