@@ -1,5 +1,5 @@
 // Stand-in for UniRx's Observable operators (extension methods of one static class, so both `Observable.X(src, ...)`
-// and `src.X(...)` compile): filtering, projection, First, Merge, CombineLatest, SelectMany and WhenAll, all
+// and `src.X(...)` compile): filtering, projection, First, Merge, CombineLatest and WhenAll, all
 // synchronous: an item goes through the chain while its sender's OnNext runs.
 using System;
 using System.Collections.Generic;
@@ -130,30 +130,6 @@ namespace UniRx
                             if (++ended == sources.Length || !has[k]) o.OnCompleted();
                         })));
                 }
-                return subscriptions;
-            });
-
-        /// <summary>For each item, subscribes to the stream the first selector gives and sends the second selector
-        /// over the item and each of that stream's items; the inner streams stay subscribed.</summary>
-        public static IObservable<TR> SelectMany<T, TC, TR>(this IObservable<T> source, Func<T, IObservable<TC>> collectionSelector,
-            Func<T, TC, TR> resultSelector) =>
-            Create<TR>(o =>
-            {
-                var subscriptions = new CompositeDisposable();
-                var running = 1;
-                Action ended = () =>
-                {
-                    if (--running == 0) o.OnCompleted();
-                };
-                subscriptions.Add(source.Subscribe(new AnonymousObserver<T>(
-                    x =>
-                    {
-                        running++;
-                        subscriptions.Add(collectionSelector(x).Subscribe(
-                            new AnonymousObserver<TC>(c => o.OnNext(resultSelector(x, c)), o.OnError, ended)));
-                    },
-                    o.OnError,
-                    ended)));
                 return subscriptions;
             });
 
