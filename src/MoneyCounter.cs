@@ -25,7 +25,7 @@ public class MoneyCounter : MonoBehaviour
                 this.counters.Add(counter);
                 counter.transform.parent = this.transform;
                 counter.transform.localScale = Vector3.one;
-                counter.transform.localPosition = new Vector3(0.27f * (float) (this.counters.Count - 1), 0.0f, 0.0f);
+                counter.transform.localPosition = new Vector3(0.27f * (this.counters.Count - 1), 0.0f, 0.0f);
             }
         }
         else if (this.counters.Count > quantity)
@@ -34,27 +34,27 @@ public class MoneyCounter : MonoBehaviour
             {
                 Counter counter = this.counters[this.counters.Count - 1];
                 this.counters.RemoveAt(this.counters.Count - 1);
-                UnityEngine.Object.Destroy((UnityEngine.Object) counter.gameObject);
+                UnityEngine.Object.Destroy(counter.gameObject);
             }
         }
-        float x1 = 0.0f;
+        float x = 0.0f;
         
         if(chars == 0)
         {
             for (int index = this.counters.Count - 1; index >= 0; --index)
             {
-                counters[index].transform.localPosition = new Vector3(x1, 0.0f, 0.0f);
+                counters[index].transform.localPosition = new Vector3(x, 0.0f, 0.0f);
 
                 if (index > 0)
                 {
-                    // num2 counts the characters from this one to the end. Every third gets a
+                    // charsToEnd counts the characters from this one to the end. Every third gets a
                     // wider 0.32 gap, so 1234567 reads 1 234 567.
-                    int num2 = quantity - index;
+                    int charsToEnd = quantity - index;
 
-                    if (num2 > 0 && num2 % 3 == 0)
-                        x1 -= 0.32f;
+                    if (charsToEnd > 0 && charsToEnd % 3 == 0)
+                        x -= 0.32f;
                     else
-                        x1 -= 0.27f;
+                        x -= 0.27f;
                 }
             }
         }
@@ -64,25 +64,25 @@ public class MoneyCounter : MonoBehaviour
             // use even 0.27 gaps with no grouping.
             for (int index = 0; index < chars; index++)
             {
-                counters[this.counters.Count - 1 - index].transform.localPosition = new Vector3(x1, 0.0f, 0.0f);
+                counters[this.counters.Count - 1 - index].transform.localPosition = new Vector3(x, 0.0f, 0.0f);
 
                 if (index + 1 == chars)
-                    x1 -= 0.32f;
+                    x -= 0.32f;
                 else
-                    x1 -= 0.27f;
+                    x -= 0.27f;
             }
 
             for (int index = this.counters.Count - 1 - chars; index >= 0; --index)
             {
-                counters[index].transform.localPosition = new Vector3(x1, 0.0f, 0.0f);
+                counters[index].transform.localPosition = new Vector3(x, 0.0f, 0.0f);
 
                 if (index > 0)
-                    x1 -= 0.27f;
+                    x -= 0.27f;
             }
         }
-        // Shifts right by half the width to centre the row. For 1000, x1 ends at -0.86 and the
+        // Shifts right by half the width to centre the row. For 1000, x ends at -0.86 and the
         // shift is 0.43.
-        transform.localPosition = new Vector3(-0.5f * x1, 3.7f, 8.5f);
+        transform.localPosition = new Vector3(-0.5f * x, 3.7f, 8.5f);
     }
 
     public void UpdateCounter()

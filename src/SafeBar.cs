@@ -48,10 +48,10 @@ public class SafeBar : MonoBehaviour
         this.currentRatio = ratio;
         // Seventeen segments span the bar. Ratio 0.5 gives 8.5, hence 9 fillers, the last at half
         // alpha.
-        float num1 = 17f * this.currentRatio;
-        int num2 = (int) num1;
-        SetFillersQuantity(num2 + 1);
+        float filled = 17f * this.currentRatio;
+        int wholeFillers = (int) filled;
+        SetFillersQuantity(wholeFillers + 1);
         // On a whole value the last filler is fully transparent.
-        fillers[this.fillers.Count - 1].GetComponent<SpriteRenderer>().color = Color.Lerp(new Color(1f, 1f, 1f, 0.0f), Color.white, num1 - (float) num2);
+        fillers[this.fillers.Count - 1].GetComponent<SpriteRenderer>().color = Color.Lerp(new Color(1f, 1f, 1f, 0.0f), Color.white, filled - wholeFillers);
     }
 }
