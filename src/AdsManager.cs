@@ -53,12 +53,12 @@ public class AdsManager : MonoBehaviour
 		callbacks.OnBannerLoad += onBannerShown;
 		// The SDK passes (type, provider) but these handlers take (source, type), hence the
 		// swapped arguments.
-		callbacks.OnInterstitialFailedToAppear += (s, s1) => onInterstitialFailedToLoad(s1, s);
-		callbacks.OnInterstitialClosed += (s, s1) => onInterstitialClosed(s1, s);
-		callbacks.OnInterstitialStarted += (s, s1) => onInterstitialLoaded();
-		callbacks.OnInterstitialClicked += (s, s1) => onInterstitialClicked(s1, s);
-		callbacks.OnInterstitialStarted += (s, s1) => onInterstitialShown(s1, s);
-		callbacks.OnRewardedCompleted += (s, s1, arg3) => onVideoFinished(s);
+		callbacks.OnInterstitialFailedToAppear += (adType, provider) => onInterstitialFailedToLoad(provider, adType);
+		callbacks.OnInterstitialClosed += (adType, provider) => onInterstitialClosed(provider, adType);
+		callbacks.OnInterstitialStarted += (adType, provider) => onInterstitialLoaded();
+		callbacks.OnInterstitialClicked += (adType, provider) => onInterstitialClicked(provider, adType);
+		callbacks.OnInterstitialStarted += (adType, provider) => onInterstitialShown(provider, adType);
+		callbacks.OnRewardedCompleted += (adProvider, currencyName, currencyValue) => onVideoFinished(adProvider);
 
 
 		callbacks.OnInterstitialStarted += (adType, provider) => Debug.Log(string.Format("OnInterstitialStarted: type {0}, provider: {1}", adType, provider));

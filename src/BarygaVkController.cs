@@ -57,7 +57,7 @@ public class BarygaVkController : MonoBehaviour
 		{
 			// The login reward pays once, after the tutorial has been played and is not running
 			// while connected.
-			Observable.CombineLatest(TutorialPlayer.Playing, VkConnector.Connected, (b, b1) => !b && b1)
+			Observable.CombineLatest(TutorialPlayer.Playing, VkConnector.Connected, (playing, connected) => !playing && connected)
 				.First(b => b && GlobalStat.tutor_played != 0)
 				.Subscribe(_ =>
 				  {

@@ -1594,21 +1594,21 @@ public class GlobalStat
         {
             PassiveUpgradeLevels.Add(new Cell<int>(passiveUpgradesLevels[i]));
             var ti = i;
-            PassiveUpgradeLevels[i].Bind(arg1 => { passiveUpgradesLevels[ti] = arg1; });
+            PassiveUpgradeLevels[i].Bind(level => { passiveUpgradesLevels[ti] = level; });
         }
 
         for (int i = 0; i < safeUpgradesLevels.Length; i++)
         {
             SafeUpgradesLevels.Add(new Cell<int>(safeUpgradesLevels[i]));
             var ti = i;
-            SafeUpgradesLevels[i].Bind(arg1 => { safeUpgradesLevels[ti] = arg1; });
+            SafeUpgradesLevels[i].Bind(level => { safeUpgradesLevels[ti] = level; });
         }
 
         for (int i = 0; i < billUpgradesLevels.Length; i++)
         {
             BillUpgradesLevels.Add(new Cell<int>(billUpgradesLevels[i]));
             var ti = i;
-            BillUpgradesLevels[i].Bind(arg1 => { billUpgradesLevels[ti] = arg1; });
+            BillUpgradesLevels[i].Bind(level => { billUpgradesLevels[ti] = level; });
         }
     }
 }

@@ -85,11 +85,11 @@ public class Message : MonoBehaviour
                     // handler sees a notice already showing and does nothing.
                     ShowMessage.Value = true;
 
-                    var text = _messages[0];
+                    var message = _messages[0];
                     _messages.RemoveAt(0);
-                    IconText.text = text.Item1;
-                    Icon.enabled = text.Item2 != null;
-                    Icon.sprite = text.Item2;
+                    IconText.text = message.Item1;
+                    Icon.enabled = message.Item2 != null;
+                    Icon.sprite = message.Item2;
 
                     iconRectTransform.DOKill();
                     textRectTransform.DOKill();
@@ -115,11 +115,11 @@ public class Message : MonoBehaviour
             });
     }
 
-    private static void SetAnchoredPositionX(RectTransform iconRectTransform, int x)
+    private static void SetAnchoredPositionX(RectTransform rectTransform, int x)
     {
-        var _1 = iconRectTransform.anchoredPosition;
-        _1.x = x;
-        iconRectTransform.anchoredPosition = _1;
+        var position = rectTransform.anchoredPosition;
+        position.x = x;
+        rectTransform.anchoredPosition = position;
     }
 
     public void ShowErrorMessage()

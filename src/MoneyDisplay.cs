@@ -19,7 +19,7 @@ public class MoneyDisplay : MonoBehaviour
         // The latest passive income plus the latest calculatedIncome, until this display is
         // destroyed. For example, 5 passive plus 12 calculated shows 17 per second.
         var stream = PasInc.CombineLatest(GameController.calculatedIncome,
-            (doubleass, temp) => doubleass + temp);
+            (passiveIncome, calculatedIncome) => passiveIncome + calculatedIncome);
         stream.TakeUntilDestroy(this).Subscribe(val =>
         {
             MoneyIncome.text = (OligarchParameters.MoneySymbol + Utils.GetNumberRepresentation(val) + " / " +

@@ -53,7 +53,7 @@ public class SpeedUpWindow : WindowBase
 	{
 		this.ConnectionCollector.add = deliveryTime.Merge(
 			GameController.secondTaktGenerator, 
-			(time, b) => new UniRx.Tuple<DateTime, Int64>(time, b)).Bind(t =>
+			(time, tick) => new UniRx.Tuple<DateTime, Int64>(time, tick)).Bind(t =>
 		{
 			DateTime timeValue = deliveryTime.value;
 			// Zero ticks means no delivery time is set. Either case closes the window instead of

@@ -40,11 +40,11 @@ public class WallPostWindow : WindowBase
     
     public void Awake()
     {
-        postButton.onClick.AsObservable().Subscribe(_val =>
+        postButton.onClick.AsObservable().Subscribe(_ =>
         {
             AraWallpost();
         });
-        closeButton.onClick.AsObservable().Subscribe(_var =>
+        closeButton.onClick.AsObservable().Subscribe(_ =>
         {
             Closes();
         });

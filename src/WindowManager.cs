@@ -59,7 +59,7 @@ public class WindowManager : MonoBehaviour
 
 	public static bool AnyWindowShowed()
 	{
-		return instance.windows.Any(@base => @base.isShown);
+		return instance.windows.Any(window => window.isShown);
 	}
 
 	public void ShowWindow<T>(System.Action onClose) where T : WindowBase
