@@ -279,7 +279,7 @@ public class AdsManager : MonoBehaviour
 		if (forceBlockAds) return;
 		if (needShowAdsTime > DateTime.Now) return;
 		if (GlobalStat.inappPurchased) return;
-		bool result = (((GlobalStat.interstitial_index % (int) GlobalStat.UpgradesData.adsData.ChoseADSType)) == 1)
+		bool result = GlobalStat.interstitial_index % GlobalStat.UpgradesData.adsData.ChoseADSType == 1
 			? ShowVideoInterstitial()
 			: ShowImageInterstitial();
 

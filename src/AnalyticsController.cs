@@ -310,12 +310,12 @@ public class AnalyticsController : MonoBehaviour
         if (Application.isEditor) return;
 
         GlobalStat.session_num++;
-        float time1 = Time.realtimeSinceStartup;
+        float loadingTime = Time.realtimeSinceStartup;
         var dict = StandartStatData();
         dict.Add("Stage", "Game screen");
-        dict.Add("Time", time1.ToString("0.00"));
+        dict.Add("Time", loadingTime.ToString("0.00"));
         SendLocalyticsEvent("Loading stage", dict);
-        GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Loading game", time1);
+        GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Loading game", loadingTime);
 
         checksession = true;
         CheckSession();
@@ -625,13 +625,13 @@ public class AnalyticsController : MonoBehaviour
             }
         }
 
-        var counddownierName = string.Empty;
+        var currencyName = string.Empty;
         for (int i = 0; i <= power; i += 9)
         {
-            counddownierName += "x";
+            currencyName += "x";
         }
 
-        GameAnalyticsSDK.GameAnalytics.NewResourceEvent(sink ? GameAnalyticsSDK.GA_Resource.GAResourceFlowType.GAResourceFlowTypeSink : GameAnalyticsSDK.GA_Resource.GAResourceFlowType.GAResourceFlowTypeSource, counddownierName, (float)value, type, name);
+        GameAnalyticsSDK.GameAnalytics.NewResourceEvent(sink ? GameAnalyticsSDK.GA_Resource.GAResourceFlowType.GAResourceFlowTypeSink : GameAnalyticsSDK.GA_Resource.GAResourceFlowType.GAResourceFlowTypeSource, currencyName, (float)value, type, name);
     }
 
     public void AddStinkyAttribute(Dictionary<string, string> dict, string name, double number)

@@ -17,9 +17,9 @@ public class AndroidVkConnector : VkConnectorBase
         JavaClassWrapper.instance.CallStatic("GetUserProfile");
     }
 
-	protected override void CallPostAchievement(string format, string s)
+	protected override void CallPostAchievement(string text, string url)
 	{
-		JavaClassWrapper.instance.CallStatic("PostAchievement", new object[] { format, s});
+		JavaClassWrapper.instance.CallStatic("PostAchievement", new object[] { text, url});
 	}
 
 

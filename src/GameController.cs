@@ -940,8 +940,8 @@ public class GameController : SceneController
 	{
 		// Holder art exists up to index 19, so higher holder numbers reuse the last one. The
 		// holder name must also be a key in trampMoneyOffsets for Tramp.
-		var items = GlobalStat.currentHolderNumber >= 19 ? 19 : GlobalStat.currentHolderNumber;
-		string holderName = items + "_" + GlobalStat.GetCurrentBillSize().GetNumberRepresentation().ToLower();
+		var holderNumber = GlobalStat.currentHolderNumber >= 19 ? 19 : GlobalStat.currentHolderNumber;
+		string holderName = holderNumber + "_" + GlobalStat.GetCurrentBillSize().GetNumberRepresentation().ToLower();
 		GameObject sampleHolder = Resources.Load<GameObject>("Textures/MoneyHolders/" + holderName + ".png");
 		holder.sprite = sampleHolder.GetComponent<SpriteRenderer>().sprite;
 		if (OligarchParameters.OligarchType == OligarchType.Tramp)
@@ -979,10 +979,10 @@ public class GameController : SceneController
 			-2.44f, -5);
 		billInstance.transform.localPosition = Constants.defaultBillPosition;
 
-		var path1 = Resources.Load<GameObject>("Textures/money/drop" + name[0] + "/" + name[1] + "-1.png");
-		var path2 = Resources.Load<GameObject>("Textures/money/drop" + name[0] + "/" + name[1] + "-2.png");
-		dropSample0.GetComponent<SpriteRenderer>().sprite = path1.GetComponent<SpriteRenderer>().sprite;
-		dropSample1.GetComponent<SpriteRenderer>().sprite = path2.GetComponent<SpriteRenderer>().sprite;
+		var drop1 = Resources.Load<GameObject>("Textures/money/drop" + name[0] + "/" + name[1] + "-1.png");
+		var drop2 = Resources.Load<GameObject>("Textures/money/drop" + name[0] + "/" + name[1] + "-2.png");
+		dropSample0.GetComponent<SpriteRenderer>().sprite = drop1.GetComponent<SpriteRenderer>().sprite;
+		dropSample1.GetComponent<SpriteRenderer>().sprite = drop2.GetComponent<SpriteRenderer>().sprite;
 	}
 
 	public void SetGoldBill()
@@ -1098,12 +1098,12 @@ public class GameController : SceneController
 		// unchanged.
 		if (Time.time - timedUpdateTime > Constants.timedUpdateInterval)
 		{
-			calculatedIncome.Value = (double)(intervalIncome / Constants.timedUpdateInterval);
+			calculatedIncome.Value = intervalIncome / Constants.timedUpdateInterval;
 			timedUpdateTime = Time.time;
 
 			intervalIncome = 0.0f;
 
-			swipeRate = (float)intervalSwipes / Constants.timedUpdateInterval;
+			swipeRate = intervalSwipes / Constants.timedUpdateInterval;
 			intervalSwipes = 0;
 		}
 

@@ -38,12 +38,12 @@ public static class LocalizationManager
 
         foreach (XmlNode item in sn[0].ChildNodes)
         {
-            var idNode = item.Attributes.GetNamedItem("id").Value;
-            if (strings.ContainsKey(idNode))
+            var id = item.Attributes.GetNamedItem("id").Value;
+            if (strings.ContainsKey(id))
             {
-                strings.Remove(idNode);
+                strings.Remove(id);
             }
-            strings.Add(idNode, item.InnerText.ToString());
+            strings.Add(id, item.InnerText.ToString());
         }
     }
 
@@ -139,12 +139,12 @@ public static class LocalizationManager
 
         foreach (XmlNode item in sn[0].ChildNodes)
         {
-            var idNode = item.Attributes.GetNamedItem("id").Value;
-            if (strings.ContainsKey(idNode))
+            var id = item.Attributes.GetNamedItem("id").Value;
+            if (strings.ContainsKey(id))
             {
-                strings.Remove(idNode);
+                strings.Remove(id);
             }
-            strings.Add(idNode, item.InnerText.ToString());
+            strings.Add(id, item.InnerText.ToString());
         }
     }
 }

@@ -35,9 +35,9 @@ public class TableViewCellBase : TableViewCell
     public void Disable(bool b)
     {
         Clickable = !b;
-        _images.ForEach(a =>
+        _images.ForEach(image =>
         {
-            a.material = b ? OligarchParameters.UiGrayMaterial : a.defaultMaterial;
+            image.material = b ? OligarchParameters.UiGrayMaterial : image.defaultMaterial;
         });
     }
 }

@@ -294,9 +294,9 @@ public class TutorialPlayer : MonoBehaviour
     }
     Coroutine WaitForSubject(IObservable<string> observable)
     {
-        var k = false;
-        observable.First().Subscribe(_ => k = true);
-        return WaitFor(() => k);
+        var received = false;
+        observable.First().Subscribe(_ => received = true);
+        return WaitFor(() => received);
     }
 
     IEnumerator WaitForMMM()
@@ -352,9 +352,9 @@ public class TutorialPlayer : MonoBehaviour
 
 
 
-    public void startShowTramp(string dg)
+    public void startShowTramp(string dialog)
     {
-        StartCoroutine(ShowTrampDialog(dg));
+        StartCoroutine(ShowTrampDialog(dialog));
     }
 
     /// <summary>
@@ -378,9 +378,9 @@ public class TutorialPlayer : MonoBehaviour
         TutorchikPanel.TutorialText.Value = string.Empty;
     }
 
-    public void startShowADSTramp(string dg)
+    public void startShowADSTramp(string dialog)
     {
-        StartCoroutine(ShowTrampADSDialog(dg));
+        StartCoroutine(ShowTrampADSDialog(dialog));
     }
 
     public IEnumerator ShowTrampADSDialog(string dialog)

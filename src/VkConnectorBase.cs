@@ -105,9 +105,9 @@ public abstract class VkConnectorBase : IVkConnector
         CallPostAchievement(postText, a.urlVkImage + "," + Params.Resolve("link_to_vk"));
     }
 
-	public void WallPost(string text, string s)
+	public void WallPost(string text, string url)
 	{
-		CallPostAchievement(text, s);
+		CallPostAchievement(text, url);
 	}
 
 	public void CheckLoginStatus()
@@ -281,7 +281,7 @@ public abstract class VkConnectorBase : IVkConnector
 	}
 
 	protected abstract void CallUserProfile();
-	protected abstract void CallPostAchievement(string format, string s);
+	protected abstract void CallPostAchievement(string text, string url);
 	protected abstract bool IsLoggedIn();
 	protected abstract void CallLogin();
 	protected abstract void CallJoinGroup(string groupId);
