@@ -9,7 +9,7 @@ using System.Collections.Generic;
 public class Executer : IDisposable, IProcessExecuter
 {
     private System.Action disposeAction;
-    private LinkedList<IProcess> bearutines = new LinkedList<IProcess>();
+    private LinkedList<IProcess> processes = new LinkedList<IProcess>();
 
     private class Execution : IProcessExecution
     {
@@ -32,20 +32,20 @@ public class Executer : IDisposable, IProcessExecuter
         }
     }
 
-    public IProcessExecution Execute(IEnumerator bearutine, ILivingState owner, Action dispose = null)
+    public IProcessExecution Execute(IEnumerator coroutine, ILivingState owner, Action dispose = null)
     {
-        CoroProcess proc = new CoroProcess(bearutine, owner);
-        bearutines.AddLast(proc);
+        CoroProcess proc = new CoroProcess(coroutine, owner);
+        processes.AddLast(proc);
         // Each call replaces the stored dispose action, null included, so only the last one runs
         // on Dispose.
         disposeAction = dispose;
         return new Execution(){ coro = proc, parent = this };
     }
 
-    public IProcessExecution Execute(IProcess bearutine)
+    public IProcessExecution Execute(IProcess process)
     {
-        bearutines.AddLast(bearutine);
-        return new Execution(){ coro = bearutine, parent = this };
+        processes.AddLast(process);
+        return new Execution(){ coro = process, parent = this };
     }
 
     public IProcessExecution Delay(Action act, float time, ILivingState owner = default(ILivingState))
@@ -65,16 +65,16 @@ public class Executer : IDisposable, IProcessExecuter
             return;
         
         coro.Dispose();
-        bearutines.Remove(coro);      
+        processes.Remove(coro);      
     }
 
     public void Tick(float dt)
     {
         // An empty list has no First node for the loop below to start from.
-        if(bearutines.Count == 0)
+        if(processes.Count == 0)
             return;
 
-        LinkedListNode<IProcess> node = bearutines.First;
+        LinkedListNode<IProcess> node = processes.First;
 
         while (true)
         {  
@@ -83,7 +83,7 @@ public class Executer : IDisposable, IProcessExecuter
             // can continue; while the node stays listed it is read again, to see processes added meanwhile.
             LinkedListNode<IProcess> next = node.Next;
             current.Tick(dt);
-            if (node.List == bearutines)
+            if (node.List == processes)
                 next = node.Next;
 
             if (current.finished)
@@ -91,8 +91,8 @@ public class Executer : IDisposable, IProcessExecuter
                 current.Dispose();
                 // Terminate may already have removed this node during the Tick above, so remove it
                 // only if it is still listed.
-                if (node.List == bearutines)
-                    bearutines.Remove(node);
+                if (node.List == processes)
+                    processes.Remove(node);
             }
 
             if (next == null)
@@ -108,7 +108,7 @@ public class Executer : IDisposable, IProcessExecuter
     {
         get
         {
-            return bearutines.Count == 0;
+            return processes.Count == 0;
         }
     }
 
@@ -118,11 +118,11 @@ public class Executer : IDisposable, IProcessExecuter
     /// </summary>
     public void Dispose()
     {
-        while(bearutines.Count > 0)
+        while(processes.Count > 0)
         {  
-            IProcess current = bearutines.First.Value;
+            IProcess current = processes.First.Value;
             current.Dispose();
-            bearutines.Remove(current);
+            processes.Remove(current);
         }
         if(disposeAction != null)
         {

@@ -21,7 +21,7 @@ public interface IProcessExecution
 
 public interface IProcessExecuter
 {
-    IProcessExecution Execute(IEnumerator bearutine, ILivingState owner, Action dispose = null);
-    IProcessExecution Execute(IProcess bearutine);
+    IProcessExecution Execute(IEnumerator coroutine, ILivingState owner, Action dispose = null);
+    IProcessExecution Execute(IProcess process);
     IProcessExecution Delay(Action act, float time, ILivingState owner = default(ILivingState));
 }
