@@ -9,6 +9,6 @@ public class ScaleAdjuster : MonoBehaviour
         // Integer math: a 480x960 screen gives height 960, so y scales by 1.2.
         int height = 480 * Screen.height / Screen.width;
         var scale = transform.localScale;
-        transform.localScale = new Vector3(scale.x, scale.y * height/800f, scale.z);
+        transform.localScale = new Vector3(scale.x, scale.y * height / artHeight, scale.z);
     }
 }
