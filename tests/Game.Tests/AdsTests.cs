@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Ads (job 8) and the local notifications set on pause (job 15).</summary>
+    /// <summary>Ads and the local notifications set on pause.</summary>
     public class AdsTests
     {
         /// <summary>Moves the interstitial's due time (wall clock), by default to just past.</summary>

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 18 (panels), 20 (processes and living cells) and 21 (small components).</summary>
+    /// <summary>Panels, processes and living cells, and the small components.</summary>
     public class ComponentTests
     {
         [Fact]

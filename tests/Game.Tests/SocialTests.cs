@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 9-11: VK (through the Android connector and its native answers), Facebook sharing, achievements.</summary>
+    /// <summary>VK (through the Android connector and its native answers), Facebook sharing, achievements.</summary>
     public class SocialTests
     {
         /// <summary>The device's language and platform for one test, and the stand-in records it starts from.</summary>
@@ -51,7 +51,7 @@ namespace Game.Tests
             + "{\"id\":103,\"first_name\":\"Vera\",\"last_name\":\"Sokolova\",\"photo_100\":\"v.jpg\"}]}}";
 
         [Fact]
-        public void VkJobPaysLoginJoinAndWallPostAndPostsTheAchievement()
+        public void VkPaysLoginJoinAndWallPostAndPostsTheAchievement()
         {
             using var device = new Device("ru_RU.UTF-8", android: true);
             using var t = TestGame.AfterTutorial();
@@ -92,7 +92,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FacebookJobSharesTheAchievementAndCloses()
+        public void FacebookSharesTheAchievementAndCloses()
         {
             using var device = new Device("en_US.UTF-8");
             using var t = TestGame.AfterTutorial();
@@ -107,7 +107,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AchievementsJobReportsWhatPlayReachesOnceAndRemembersIt()
+        public void AchievementsReportWhatPlayReachesOnceAndRememberIt()
         {
             using var device = new Device("en_US.UTF-8");
             string save;

@@ -10,7 +10,7 @@ using Range = UnityEngine.SocialPlatforms.Range;
 
 namespace Game.Tests
 {
-    /// <summary>Job 19 in the engine stand-in: a 200-high NewTableView of 50-high rows named after their items.</summary>
+    /// <summary>The table view in the engine stand-in: a 200-high NewTableView of 50-high rows named after their items.</summary>
     public class TableViewTests
     {
         readonly ObservableList<string> data = new ObservableList<string>();

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 7: the tutorial a fresh save starts with, played as a new player plays it, and the later dialogs that
+    /// The tutorial a fresh save starts with, played as a new player plays it, and the later dialogs that
     /// use its panel.
     /// </summary>
     public class TutorialTests

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The rate prompt (job 14) and the window stack (job 17).</summary>
+    /// <summary>The rate prompt and the window stack.</summary>
     public class WindowTests
     {
         static bool RateOpen(TestGame t) => t.Game.WindowManager.GetWindow<RateScreen>().gameObject.activeSelf;
