@@ -742,8 +742,7 @@ public class GlobalStat
     {
         if (Social.localUser.authenticated)
         {
-            string lid = string.Empty;
-            lid = Params.Resolve("google_leaderboards");
+            string lid = Params.Resolve("google_leaderboards");
 
             Social.ReportScore(max_combo_chain, lid, success => { });
         }
@@ -1031,9 +1030,7 @@ public class GlobalStat
                 break;
             }
         }
-        int key = 0;
-        key = 3 * number + billUpgradesLevels[number];
-        return key - 1;
+        return 3 * number + billUpgradesLevels[number] - 1;
     }
 
     public int GetMaxSafeUpgrade()
@@ -1084,25 +1081,13 @@ public class GlobalStat
         switch (billUpgradesLevels[number])
         {
             case 1:
-            {
-                var price = UpgradesData.billUpgrades[number].amount;
-                return price;
-            }
+                return UpgradesData.billUpgrades[number].amount;
             case 2:
-            {
-                var price = UpgradesData.billUpgrades[number].amount * 2;
-                return price;
-            }
+                return UpgradesData.billUpgrades[number].amount * 2;
             case 3:
-            {
-                var price = UpgradesData.billUpgrades[number].amount * 5;
-                return price;
-            }
+                return UpgradesData.billUpgrades[number].amount * 5;
             default:
-            {
-                var price = (Int64) UpgradesData.billUpgrades[number].amount * 5;
-                return price;
-            }
+                return (Int64) UpgradesData.billUpgrades[number].amount * 5;
         }
     }
 
