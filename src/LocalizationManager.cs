@@ -6,6 +6,7 @@ using UnityEngine;
 public static class LocalizationManager
 {
     private static Dictionary<string, string> strings;
+    private static Dictionary<string, string> engStrings;
     private static string language;
     /// <summary>
     /// Russian, Ukrainian and Belarusian devices load the ru file; every other language loads en. A
@@ -99,11 +100,14 @@ public static class LocalizationManager
         {
             InitializeOnlyEng();
         }
-        // The English strings are read aside; GetString keeps serving the device's language.
-        var deviceStrings = strings;
-        InitializeOnlyEng();
-        var engStrings = strings;
-        strings = deviceStrings;
+        // The English strings are read aside once; GetString keeps serving the device's language.
+        if (engStrings == null)
+        {
+            var deviceStrings = strings;
+            InitializeOnlyEng();
+            engStrings = strings;
+            strings = deviceStrings;
+        }
         return engStrings.ContainsKey(id) ? engStrings[id] : String.Empty;
     }
 
